@@ -1,0 +1,22 @@
+#!/usr/bin/env bash
+# Builds every part and the stand-ins, then runs the tests under Mono on an X display.
+# Starts Xvfb when no DISPLAY is set, and the dock stand-in when it is not running.
+set -euo pipefail
+cd "$(dirname "$0")"
+ROOT=$(pwd)
+if [ -f stubs/Makefile ]; then
+	make -s -C stubs
+	export LD_LIBRARY_PATH="$ROOT/stubs/build${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
+fi
+if [ -z "${DISPLAY:-}" ]; then
+	export DISPLAY=:99
+	if [ ! -e /tmp/.X11-unix/X99 ]; then
+		Xvfb "$DISPLAY" -screen 0 1280x1024x24 >/dev/null 2>&1 &
+		for _ in $(seq 50); do [ -e /tmp/.X11-unix/X99 ] && break; sleep 0.1; done
+	fi
+fi
+if [ -x stubs/build/dockstandin ] && ! pgrep -x dockstandin >/dev/null; then
+	nohup stubs/build/dockstandin stubs/dock/settings.txt >/tmp/dockstandin.log 2>&1 &
+fi
+dotnet build ObjectDock.slnx
+dotnet test ObjectDock.slnx --no-build
