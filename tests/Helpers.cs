@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -33,6 +35,95 @@ namespace Tests
 		public static void Wait(int ms)
 		{
 			Pump(() => false, ms);
+		}
+	}
+
+	/// <summary>
+	/// The stand-in programs a test needs: the dock (whose printed lines it reads) and xclock
+	/// windows.
+	/// </summary>
+	static class Desktop
+	{
+		static Process DockProcess;
+		static readonly List<string> DockLines = new List<string>();
+
+		public static string Root
+		{
+			get
+			{
+				string dir = AppDomain.CurrentDomain.BaseDirectory;
+				while (!File.Exists(Path.Combine(dir, "ObjectDock.slnx")))
+					dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+				return dir;
+			}
+		}
+
+		[DllImport("user32.dll", EntryPoint = "FindWindow")]
+		public static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
+
+		[DllImport("user32.dll")]
+		public static extern IntPtr GetForegroundWindow();
+
+		public static bool DockRunning
+		{
+			get { return FindWindow("ObjectDockServer", null) != IntPtr.Zero; }
+		}
+
+		/// <summary>
+		/// Ends any dock stand-in and starts a fresh one with the sample settings.
+		/// </summary>
+		public static void StartDock()
+		{
+			StopDock();
+			lock (DockLines)
+				DockLines.Clear();
+			ProcessStartInfo start = new ProcessStartInfo(Path.Combine(Root, "stubs/build/dockstandin"), Path.Combine(Root, "stubs/dock/settings.txt"))
+			{
+				UseShellExecute = false,
+				RedirectStandardOutput = true
+			};
+			DockProcess = Process.Start(start);
+			DockProcess.OutputDataReceived += (s, e) => { if (e.Data != null) lock (DockLines) DockLines.Add(e.Data); };
+			DockProcess.BeginOutputReadLine();
+			Assert.True(Ui.Pump(() => DockRunning));
+		}
+
+		public static void StopDock()
+		{
+			foreach (Process p in Process.GetProcessesByName("dockstandin"))
+				using (p)
+				{
+					p.Kill();
+					p.WaitForExit();
+				}
+			Assert.True(Ui.Pump(() => !DockRunning));
+		}
+
+		public static bool DockPrinted(string text)
+		{
+			lock (DockLines)
+				return DockLines.Exists(line => line.Contains(text));
+		}
+
+		/// <summary>
+		/// Ends every xclock, then starts one window for each title and waits for them.
+		/// </summary>
+		public static List<Process> StartClocks(params string[] titles)
+		{
+			foreach (Process p in Process.GetProcessesByName("xclock"))
+				using (p)
+				{
+					p.Kill();
+					p.WaitForExit();
+				}
+			List<Process> clocks = new List<Process>();
+			for (int i = 0; i < titles.Length; i++)
+			{
+				clocks.Add(Process.Start("xclock", "-geometry 120x120+" + (40 + i * 150) + "+40 -title \"" + titles[i] + "\""));
+				string title = titles[i];
+				Assert.True(Ui.Pump(() => FindWindow(null, title) != IntPtr.Zero));
+			}
+			return clocks;
 		}
 	}
 

@@ -10,7 +10,6 @@ using Jalmetro.Common;
 
 
 using ObjectDockTray.Helpers;
-using RenderPanel;
 
 
 namespace ObjectDockTray {
@@ -406,7 +405,13 @@ namespace ObjectDockTray {
 				
 		}
 
-		void AddWindow_Base(IntPtr hwnd){}
+		void AddWindow_Base(IntPtr hwnd){
+			TaskTrayItem item = new TaskTrayItem(this.Taskname, hwnd);
+			item.Owner = this;
+			//-- A click switches to the window, so the flyup goes away as the other trays do.
+			item.ThumbnailButtonClicked += (object b, EventArgs e) => HideTasks();
+			this.Tasks.Add(item);
+		}
 
 		static bool QualifyWindow(IntPtr hwnd) {
 			

@@ -47,7 +47,7 @@ namespace ObjectDockTray
 			// 
 			// skinControl2
 			// 
-			this.skinControl2.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.Off;
+			this.skinControl2.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.None;
 			this.skinControl2.BackColor = System.Drawing.Color.Transparent;
 			this.skinControl2.FadeBetweenStates = true;
 			this.skinControl2.Location = new System.Drawing.Point(278, 110);
@@ -69,7 +69,7 @@ namespace ObjectDockTray
 			this.skinControl4.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
 						| System.Windows.Forms.AnchorStyles.Left)
 						| System.Windows.Forms.AnchorStyles.Right)));
-			this.skinControl4.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.Off;
+			this.skinControl4.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.None;
 			this.skinControl4.BackColor = System.Drawing.Color.Transparent;
 			this.skinControl4.Controls.Add(this.dwmThumbnail1);
 			this.skinControl4.Controls.Add(this.label1);
@@ -117,7 +117,7 @@ namespace ObjectDockTray
 			// 
 			// skinControl3
 			// 
-			this.skinControl3.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.Off;
+			this.skinControl3.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.None;
 			this.skinControl3.BackColor = System.Drawing.Color.Transparent;
 			this.skinControl3.FadeBetweenStates = true;
 			this.skinControl3.Location = new System.Drawing.Point(180, 4);
@@ -137,7 +137,7 @@ namespace ObjectDockTray
 			// 
 			// skinControl1
 			// 
-			this.skinControl1.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.Off;
+			this.skinControl1.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.None;
 			this.skinControl1.BackColor = System.Drawing.Color.Transparent;
 			this.skinControl1.FadeBetweenStates = true;
 			this.skinControl1.Location = new System.Drawing.Point(16, 4);
@@ -157,7 +157,7 @@ namespace ObjectDockTray
 			// 
 			// skinControl5
 			// 
-			this.skinControl5.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.Off;
+			this.skinControl5.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.None;
 			this.skinControl5.BackColor = System.Drawing.Color.Transparent;
 			this.skinControl5.FadeBetweenStates = true;
 			this.skinControl5.Location = new System.Drawing.Point(294, 236);
@@ -176,7 +176,7 @@ namespace ObjectDockTray
 			// 
 			// skinControl6
 			// 
-			this.skinControl6.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.Off;
+			this.skinControl6.AutoSizeToText = Jalmetro.Common.RenderPanels.SkinControl.AutoSizeToTextMode.None;
 			this.skinControl6.BackColor = System.Drawing.Color.Transparent;
 			this.skinControl6.FadeBetweenStates = true;
 			this.skinControl6.Location = new System.Drawing.Point(40, 101);

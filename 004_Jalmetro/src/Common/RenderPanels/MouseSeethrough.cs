@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Windows.Forms;
 using Jalmetro.Common.Helpers;
 
@@ -5,7 +6,8 @@ namespace Jalmetro.Common.RenderPanels
 {
 	/// <summary>
 	/// Layout controls that let the mouse through to the skinned control beneath them: outside the
-	/// designer they answer the hit test with HTTRANSPARENT.
+	/// designer they answer the hit test with HTTRANSPARENT. The panels have no background of their
+	/// own unless one is set.
 	/// </summary>
 	static class MouseSeethrough
 	{
@@ -25,6 +27,11 @@ namespace Jalmetro.Common.RenderPanels
 
 	public class Panel_MouseSeethrough : Panel
 	{
+		public Panel_MouseSeethrough()
+		{
+			BackColor = Color.Transparent;
+		}
+
 		protected override void WndProc(ref Message m)
 		{
 			if (!MouseSeethrough.Handle(ref m))
@@ -34,6 +41,11 @@ namespace Jalmetro.Common.RenderPanels
 
 	public class FlowLayoutPanel_MouseSeethrough : FlowLayoutPanel
 	{
+		public FlowLayoutPanel_MouseSeethrough()
+		{
+			BackColor = Color.Transparent;
+		}
+
 		protected override void WndProc(ref Message m)
 		{
 			if (!MouseSeethrough.Handle(ref m))
@@ -43,6 +55,11 @@ namespace Jalmetro.Common.RenderPanels
 
 	public class TableLayoutPanel_MouseSeethrough : TableLayoutPanel
 	{
+		public TableLayoutPanel_MouseSeethrough()
+		{
+			BackColor = Color.Transparent;
+		}
+
 		protected override void WndProc(ref Message m)
 		{
 			if (!MouseSeethrough.Handle(ref m))

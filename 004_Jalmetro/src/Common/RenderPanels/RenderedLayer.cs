@@ -100,6 +100,8 @@ namespace Jalmetro.Common.RenderPanels
 		/// </summary>
 		public void Render()
 		{
+			if (OffThread(Render))
+				return;
 			RenderPending = false;
 			if (IsDisposed || Width <= 0 || Height <= 0)
 				return;
@@ -225,6 +227,8 @@ namespace Jalmetro.Common.RenderPanels
 		/// </summary>
 		public void UpdatePositionOnly()
 		{
+			if (OffThread(UpdatePositionOnly))
+				return;
 			Push(false);
 		}
 
@@ -267,6 +271,8 @@ namespace Jalmetro.Common.RenderPanels
 		/// </summary>
 		public void FadeIn(Action Done)
 		{
+			if (OffThread(() => FadeIn(Done)))
+				return;
 			FadeInAmount = FadeSlide;
 			Top += FadeSlide;
 			OpacityReal = 0;
@@ -310,6 +316,8 @@ namespace Jalmetro.Common.RenderPanels
 		/// </summary>
 		public void Fade(Keys Direction, double Target, MethodInvoker Done)
 		{
+			if (OffThread(() => Fade(Direction, Target, Done)))
+				return;
 			double from = OpacityReal;
 			int moved = 0;
 			Animate(t =>
@@ -327,6 +335,18 @@ namespace Jalmetro.Common.RenderPanels
 					Left += delta;
 				OpacityReal = from + (Target - from) * t;
 			}, Done == null ? null : new Action(Done));
+		}
+
+		/// <summary>
+		/// Called from another thread (a ThreadBasedTimer's tick), the call is handed to the
+		/// window's thread and true is returned.
+		/// </summary>
+		bool OffThread(MethodInvoker Call)
+		{
+			if (!IsHandleCreated || !InvokeRequired)
+				return false;
+			BeginInvoke(Call);
+			return true;
 		}
 
 		void Animate(Action<double> Step, Action Done)
