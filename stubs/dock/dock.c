@@ -152,8 +152,15 @@ static long request(char *text)
 		return 0;
 	}
 	if (strncmp(command, "Get", 3) == 0 && command[3]) {
+		/* Name[text], then Name[number], then Name. */
+		s = NULL;
+		if (*field[4]) {
+			snprintf(key, sizeof key, "%s[%s]", command + 3, field[4]);
+			s = find(dock, key);
+		}
 		snprintf(key, sizeof key, "%s[%s]", command + 3, field[3]);
-		s = find(dock, key);
+		if (!s)
+			s = find(dock, key);
 		if (!s)
 			s = find(dock, command + 3);
 		if (!s) {

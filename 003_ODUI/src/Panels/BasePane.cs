@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace ODUI.Panels
+{
+	/// <summary>
+	/// Base of the settings editor's panes.
+	/// </summary>
+	public class BasePane : UserControl
+	{
+	}
+}
