@@ -16,7 +16,7 @@ if [ -z "${DISPLAY:-}" ]; then
 	fi
 fi
 if [ -x stubs/build/dockstandin ] && ! pgrep -x dockstandin >/dev/null; then
-	nohup stubs/build/dockstandin stubs/dock/settings.txt >/tmp/dockstandin.log 2>&1 &
+	(stubs/build/dockstandin stubs/dock/settings.txt >/tmp/dockstandin.log 2>&1 &)
 fi
 dotnet build ObjectDock.slnx
 dotnet test ObjectDock.slnx --no-build

@@ -99,10 +99,10 @@ namespace Tests
 	{
 		class Probe : SkinControl
 		{
-			public void Move() { OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, 1, 1, 0)); }
+			public void MoveOver() { OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, 1, 1, 0)); }
 			public void Down() { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0)); }
 			public void Up() { OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0)); }
-			public void Leave() { OnMouseLeave(EventArgs.Empty); }
+			public void LeaveOver() { OnMouseLeave(EventArgs.Empty); }
 		}
 
 		[Fact]
@@ -119,17 +119,17 @@ namespace Tests
 				int changes = 0;
 				probe.StateChanged += delegate { changes++; };
 
-				probe.Move();
+				probe.MoveOver();
 				Assert.Equal(SkinStyle.StateID.DefaultMouseover, probe.CurrentState);
 				probe.Down();
-				probe.Move();
+				probe.MoveOver();
 				Assert.Equal(SkinStyle.StateID.DefaultPressed, probe.CurrentState);
 				probe.Selected = true;
 				Assert.Equal(SkinStyle.StateID.DefaultSelectedPressed, probe.CurrentState);
 				Cursor.Position = probe.PointToScreen(new Point(5, 5));
 				probe.Up();
 				Assert.Equal(SkinStyle.StateID.DefaultSelectedMouseover, probe.CurrentState);
-				probe.Leave();
+				probe.LeaveOver();
 				Assert.Equal(SkinStyle.StateID.DefaultSelected, probe.CurrentState);
 				probe.Down();
 				Cursor.Position = new Point(0, 0);

@@ -24,6 +24,17 @@ namespace Tests
 			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 		}
 
+		/// <summary>
+		/// The pane in a shown window, as Program shows it.
+		/// </summary>
+		static PaneSettings ShowPane(Form window)
+		{
+			PaneSettings pane = new PaneSettings() { Dock = DockStyle.Fill };
+			window.Controls.Add(pane);
+			window.Show();
+			return pane;
+		}
+
 		static void Printed(string text)
 		{
 			Assert.True(Ui.Pump(() => Desktop.DockPrinted(text)), "the dock did not print: " + text);
@@ -34,9 +45,7 @@ namespace Tests
 		{
 			using (Form window = new Form())
 			{
-				PaneSettings pane = new PaneSettings() { Dock = DockStyle.Fill };
-				window.Controls.Add(pane);
-				window.Show();
+				PaneSettings pane = ShowPane(window);
 				Assert.True(Field<CheckBox2>(pane, "checkBox1").Checked);
 				Assert.False(Field<CheckBox2>(pane, "checkBox2").Checked);
 				Assert.False(Field<CheckBox2>(pane, "AeroPeekEnabled").Checked);
@@ -84,9 +93,7 @@ namespace Tests
 		{
 			using (Form window = new Form())
 			{
-				PaneSettings pane = new PaneSettings() { Dock = DockStyle.Fill };
-				window.Controls.Add(pane);
-				window.Show();
+				PaneSettings pane = ShowPane(window);
 				string shown = null;
 				Timer answer = new Timer() { Interval = 100 };
 				answer.Tick += delegate
