@@ -65,6 +65,14 @@ namespace Jalmetro.Common.RenderPanels
 		}
 
 		/// <summary>
+		/// The layer shows without taking the focus from the window the user works in.
+		/// </summary>
+		protected override bool ShowWithoutActivation
+		{
+			get { return true; }
+		}
+
+		/// <summary>
 		/// The bitmap of the last Render.
 		/// </summary>
 		public Bitmap32 LayerBitmap
