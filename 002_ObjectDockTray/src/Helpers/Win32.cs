@@ -155,7 +155,7 @@ namespace ObjectDockTray.Helpers
 		/// </summary>
 		public static bool IsVista()
 		{
-			return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 6;
+			return Jalmetro.Common.Helpers.Win32.IsVista();
 		}
 
 		/// <summary>
