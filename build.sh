@@ -10,9 +10,11 @@ if [ -f stubs/Makefile ]; then
 fi
 if [ -z "${DISPLAY:-}" ]; then
 	export DISPLAY=:99
-	if [ ! -e /tmp/.X11-unix/X99 ]; then
-		Xvfb "$DISPLAY" -screen 0 1280x1024x24 >/dev/null 2>&1 &
-		for _ in $(seq 50); do [ -e /tmp/.X11-unix/X99 ] && break; sleep 0.1; done
+	# A killed Xvfb leaves its lock and socket behind: only a live lock holder counts.
+	if ! kill -0 "$(tr -d ' ' </tmp/.X99-lock 2>/dev/null)" 2>/dev/null; then
+		rm -f /tmp/xvfb-ready
+		Xvfb "$DISPLAY" -screen 0 1280x1024x24 -displayfd 3 3>/tmp/xvfb-ready >/dev/null 2>&1 &
+		for _ in $(seq 100); do [ -s /tmp/xvfb-ready ] && break; sleep 0.1; done
 	fi
 fi
 if [ -x stubs/build/dockstandin ] && ! pgrep -x dockstandin >/dev/null; then
