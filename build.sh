@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds every part and the stand-ins, then runs the tests under Mono on an X display.
-# Starts Xvfb when no DISPLAY is set, and the dock stand-in when it is not running.
+# Starts Xvfb when no DISPLAY is set, and leaves the dock stand-in running.
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$(pwd)
@@ -17,8 +17,12 @@ if [ -z "${DISPLAY:-}" ]; then
 		for _ in $(seq 100); do [ -s /tmp/xvfb-ready ] && break; sleep 0.1; done
 	fi
 fi
-if [ -x stubs/build/dockstandin ] && ! pgrep -x dockstandin >/dev/null; then
-	(stubs/build/dockstandin stubs/dock/settings.txt >/tmp/dockstandin.log 2>&1 &)
-fi
 dotnet build ObjectDock.slnx
 dotnet test ObjectDock.slnx --no-build
+# The tests start their own dock stand-in; it is replaced by one printing to /tmp/dockstandin.log,
+# left running for the start commands.
+if [ -x stubs/build/dockstandin ]; then
+	pkill -x dockstandin || true
+	while pgrep -x dockstandin >/dev/null; do sleep 0.1; done
+	(stubs/build/dockstandin stubs/dock/settings.txt >/tmp/dockstandin.log 2>&1 &)
+fi

@@ -14,7 +14,6 @@ namespace ObjectDockTray.Helpers
 	internal static class DWMAbstractionLayer
 	{
 		const int GW_HWNDPREV = 3;
-		const uint SWP_NOSIZE = 0x1, SWP_NOMOVE = 0x2, SWP_NOACTIVATE = 0x10;
 
 		[DllImport("dwmapi.dll")]
 		static extern int DwmRegisterThumbnail(IntPtr hwndDestination, IntPtr hwndSource, out IntPtr phThumbnailId);
@@ -115,7 +114,7 @@ namespace ObjectDockTray.Helpers
 			{
 				// The window goes back under the one that was above it, unless the user picked it.
 				if (!PreviewConfirmed && PreviewWindowAbove != IntPtr.Zero)
-					Win32.SetWindowPos(PreviewWindow, PreviewWindowAbove, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_NOACTIVATE);
+					Win32.SetWindowPos(PreviewWindow, PreviewWindowAbove, 0, 0, 0, 0, Win32.SWP_NOSIZE | Win32.SWP_NOMOVE | Win32.SWP_NOACTIVATE);
 				PreviewWindow = PreviewWindowAbove = IntPtr.Zero;
 			}
 			PreviewConfirmed = false;
@@ -123,9 +122,9 @@ namespace ObjectDockTray.Helpers
 				return;
 			PreviewWindow = hwnd;
 			PreviewWindowAbove = Win32.GetWindow(hwnd, GW_HWNDPREV);
-			Win32.SetWindowPos(hwnd, Win32.HWND_TOP, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_NOACTIVATE);
+			Win32.SetWindowPos(hwnd, Win32.HWND_TOP, 0, 0, 0, 0, Win32.SWP_NOSIZE | Win32.SWP_NOMOVE | Win32.SWP_NOACTIVATE);
 			if (hwndTop != IntPtr.Zero)
-				Win32.SetWindowPos(hwndTop, Win32.HWND_TOP, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_NOACTIVATE);
+				Win32.SetWindowPos(hwndTop, Win32.HWND_TOP, 0, 0, 0, 0, Win32.SWP_NOSIZE | Win32.SWP_NOMOVE | Win32.SWP_NOACTIVATE);
 		}
 
 		/// <summary>
