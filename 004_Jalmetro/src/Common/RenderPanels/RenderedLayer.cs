@@ -51,6 +51,7 @@ namespace Jalmetro.Common.RenderPanels
 			FormBorderStyle = FormBorderStyle.None;
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.Manual;
+			MouseSeethroughFilter.Register();
 		}
 
 		protected override CreateParams CreateParams
@@ -172,7 +173,7 @@ namespace Jalmetro.Common.RenderPanels
 		/// Whether the control itself is set visible. Visible is false for every child of a window
 		/// not shown yet, and a layer renders before it is shown.
 		/// </summary>
-		static bool IsSetVisible(Control c)
+		internal static bool IsSetVisible(Control c)
 		{
 			if (piVisibleInternal != null)
 				return (bool)piVisibleInternal.GetValue(c, null);
