@@ -1,7 +1,7 @@
 /*
  * STAND-IN for the Windows desktop: not Windows, and not part of the product.
  *
- * A small library over Xlib and the X-Resource extension that exports, under their Win32
+ * A small library over Xlib and the X-Resource and Composite extensions that exports, under their Win32
  * names, the user32, gdi32, kernel32, shell32 and dwmapi entry points that the project's
  * P/Invoke declarations bind to, so the programs run on Mono under an X display. It is built
  * once and installed as libuser32.so, libgdi32.so, libkernel32.so, libshell32.so and
@@ -15,6 +15,7 @@
 #include <X11/Xatom.h>
 #include <X11/Xutil.h>
 #include <X11/extensions/XRes.h>
+#include <X11/extensions/Xcomposite.h>
 #include <ctype.h>
 #include <pthread.h>
 #include <stdint.h>
@@ -1144,12 +1145,15 @@ BOOL GdiAlphaBlend(intptr_t hdc_dst, int xd, int yd, int wd, int hd, intptr_t hd
 	return 1;
 }
 
-/* Copies what the window shows into the bitmap selected in hdc. */
+/* Copies the window's own contents into the bitmap selected in hdc, covered parts included:
+ * the window is redirected off screen (automatic redirection still shows it as before), and
+ * its off-screen pixmap, which holds the border too, is read. */
 BOOL PrintWindow(intptr_t hwnd, intptr_t hdc, uint32_t flags)
 {
 	Bitmap *b = dc_bitmap(hdc);
 	XWindowAttributes a;
 	XImage *image = NULL;
+	Pixmap pixmap = 0;
 	int x, y, w, h, ok = 0;
 	(void)flags;
 	if (!b || !hwnd || !begin())
@@ -1157,7 +1161,10 @@ BOOL PrintWindow(intptr_t hwnd, intptr_t hdc, uint32_t flags)
 	if (XGetWindowAttributes(dpy, hwnd, &a) && !failed() && a.map_state == IsViewable) {
 		w = a.width < b->width ? a.width : b->width;
 		h = a.height < bitmap_height(b) ? a.height : bitmap_height(b);
-		image = XGetImage(dpy, hwnd, 0, 0, w, h, AllPlanes, ZPixmap);
+		XCompositeRedirectWindow(dpy, hwnd, CompositeRedirectAutomatic);
+		pixmap = XCompositeNameWindowPixmap(dpy, hwnd);
+		if (!failed())
+			image = XGetImage(dpy, pixmap, a.border_width, a.border_width, w, h, AllPlanes, ZPixmap);
 	}
 	if (image && !failed()) {
 		for (y = 0; y < h; y++)
@@ -1174,6 +1181,8 @@ BOOL PrintWindow(intptr_t hwnd, intptr_t hdc, uint32_t flags)
 	}
 	if (image)
 		XDestroyImage(image);
+	if (pixmap)
+		XFreePixmap(dpy, pixmap);
 	end();
 	return ok;
 }
