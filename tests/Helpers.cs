@@ -125,6 +125,23 @@ namespace Tests
 			}
 			return clocks;
 		}
+
+		/// <summary>
+		/// Ends any cover left by a failed test, then starts a black window titled "cover" over
+		/// the area and waits for it.
+		/// </summary>
+		public static Process Cover(Rectangle area)
+		{
+			foreach (Process p in Process.GetProcessesByName("xlogo"))
+				using (p)
+				{
+					p.Kill();
+					p.WaitForExit();
+				}
+			Process cover = Process.Start("xlogo", "-bg black -fg black -title cover -geometry " + area.Width + "x" + area.Height + "+" + area.X + "+" + area.Y);
+			Assert.True(Ui.Pump(() => FindWindow(null, "cover") != IntPtr.Zero));
+			return cover;
+		}
 	}
 
 	/// <summary>

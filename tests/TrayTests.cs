@@ -60,9 +60,35 @@ namespace Tests
 			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 		}
 
-		static void Raise(Control control, string method, EventArgs e)
+		static TaskItem Tile(TaskTray tray, string title)
 		{
-			typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+			return tray.TrayItems.OfType<TaskItem>().First(t => t.ToString().EndsWith(title));
+		}
+
+		/// <summary>
+		/// Moves the real pointer (Mono warps it, so X sends motion and crossing events) to the
+		/// middle of the control.
+		/// </summary>
+		static void PointAt(Control control)
+		{
+			Rectangle area = control.RectangleToScreen(control.ClientRectangle);
+			Cursor.Position = new Point(area.X + area.Width / 2, area.Y + area.Height / 2);
+		}
+
+		static void ClickMouse()
+		{
+			using (Process click = Process.Start("xdotool", "click 1"))
+				click.WaitForExit();
+		}
+
+		/// <summary>
+		/// Whether the top-level window is stacked above the other one.
+		/// </summary>
+		static bool Above(IntPtr window, IntPtr other)
+		{
+			List<IntPtr> stack = new List<IntPtr>();
+			Win32.EnumWindows((hwnd, lParam) => { stack.Add(hwnd); return true; }, IntPtr.Zero);
+			return stack.IndexOf(window) < stack.IndexOf(other);
 		}
 
 		[Fact]
@@ -107,15 +133,44 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RestingOnATilePreviewsItsWindowAndMovingOffPutsItBack()
+		{
+			IntPtr clock = Desktop.FindWindow(null, "clock one");
+			Win32.RECT area = new Win32.RECT();
+			Win32.GetWindowRect(clock, ref area);
+			Process cover = Desktop.Cover(Rectangle.FromLTRB(area.Left, area.Top, area.Right, area.Bottom));
+			try
+			{
+				IntPtr coverWindow = Desktop.FindWindow(null, "cover");
+				Server.ProcessArgs(TaskList(0));
+				TaskTray tray = OpenTray();
+				TaskItem tile = Tile(tray, "clock one");
+				// The covered clock's snapshot is its white face, not the black window over it.
+				Bitmap snapshot = (Bitmap)Field<DWMThumbnail>(tile, "Thumbnail").Image;
+				Assert.True(snapshot.GetPixel(snapshot.Width / 4, snapshot.Height / 4).GetBrightness() > 0.9f);
+				Assert.True(Above(coverWindow, clock));
+				PointAt(Field<SkinControl>(tile, "ThumbnailButton"));
+				Assert.True(Ui.Pump(() => Above(clock, coverWindow)));
+				Cursor.Position = new Point(Icon.X + 10, Icon.Y + 10);
+				Assert.True(Ui.Pump(() => Above(coverWindow, clock)));
+				Assert.False(tray.IsDisposed);
+			}
+			finally
+			{
+				cover.Kill();
+			}
+		}
+
+		[Fact]
 		public void ClickingATileSwitchesToItsWindowAndClosesTheTray()
 		{
 			Win32.GlobalAddAtom("AppListShowing_xclock.exe");
 			Server.ProcessArgs(TaskList(0));
 			TaskTray tray = OpenTray();
-			TaskItem tile = tray.TrayItems.OfType<TaskItem>().First(t => t.ToString().EndsWith("clock two"));
-			Raise(Field<SkinControl>(tile, "ThumbnailButton"), "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 20, 60, 0));
-			Assert.Equal(Desktop.FindWindow(null, "clock two"), Desktop.GetForegroundWindow());
+			PointAt(Field<SkinControl>(Tile(tray, "clock two"), "ThumbnailButton"));
+			ClickMouse();
 			Assert.True(Ui.Pump(() => tray.IsDisposed));
+			Assert.Equal(Desktop.FindWindow(null, "clock two"), Desktop.GetForegroundWindow());
 			Assert.Equal(0, Win32.GlobalFindAtom("AppListShowing_xclock.exe"));
 		}
 
@@ -124,12 +179,20 @@ namespace Tests
 		{
 			Server.ProcessArgs(TaskList(0));
 			TaskTray tray = OpenTray();
-			foreach (TaskItem tile in tray.TrayItems.OfType<TaskItem>().ToArray())
+			for (int i = 0; i < Clocks.Count; i++)
 			{
-				Raise(Field<SkinControl>(tile, "ThumbnailButton"), "OnMouseEnter", EventArgs.Empty);
-				Raise(Field<SkinControl>(tile, "CloseWindowButton"), "OnClick", EventArgs.Empty);
+				TaskItem tile = tray.TrayItems.OfType<TaskItem>().First();
+				Process clock = Clocks.First(c => c.Id == Win32.GetWindowProcessId(Field<IntPtr>(tile, "hwnd")));
+				SkinControl close = Field<SkinControl>(tile, "CloseWindowButton");
+				PointAt(Field<SkinControl>(tile, "ThumbnailButton"));
+				Assert.True(Ui.Pump(() => close.Visible));
+				// Anchored to the top right, 9 pixels from the tile's edge as designed.
+				Assert.Equal(9, close.Parent.ClientSize.Width - close.Right);
+				PointAt(close);
+				ClickMouse();
+				Assert.True(Ui.Pump(() => clock.HasExited));
+				Assert.True(Ui.Pump(() => tile.Parent == null || tray.IsDisposed));
 			}
-			Assert.True(Clocks.All(c => c.WaitForExit(5000)));
 			Assert.True(Ui.Pump(() => tray.IsDisposed));
 		}
 
