@@ -14,7 +14,8 @@ namespace Jalmetro.Common.Helpers
 		const int DTT_TEXTCOLOR = 1;
 		const int DTT_COMPOSITED = 0x2000;
 		const int DTT_GLOWSIZE = 0x800;
-		const uint SRCCOPY = 0x00CC0020;
+		const byte AC_SRC_OVER = 0;
+		const byte AC_SRC_ALPHA = 1;
 
 		[StructLayout(LayoutKind.Sequential)]
 		struct RECT
@@ -41,9 +42,6 @@ namespace Jalmetro.Common.Helpers
 
 		[DllImport("uxtheme.dll", CharSet = CharSet.Unicode)]
 		static extern int DrawThemeTextEx(IntPtr hTheme, IntPtr hdc, int iPartId, int iStateId, string pszText, int cchText, int dwTextFlags, ref RECT pRect, ref DTTOPTS pOptions);
-
-		[DllImport("gdi32.dll")]
-		static extern bool BitBlt(IntPtr hdc, int x, int y, int cx, int cy, IntPtr hdcSrc, int x1, int y1, uint rop);
 
 		public static void DrawTextOnGlass(Graphics g, string Text, Font Font, Rectangle Bounds, Color TextColor, TextFormatFlags Flags)
 		{
@@ -76,7 +74,9 @@ namespace Jalmetro.Common.Helpers
 				RECT area = new RECT() { Right = Bounds.Width, Bottom = Bounds.Height };
 				for (int i = 0; i < Math.Max(1, Passes); i++)
 					DrawThemeTextEx(theme, memdc, 0, 0, Text, -1, (int)Flags, ref area, ref options);
-				BitBlt(hdc, Bounds.Left, Bounds.Top, Bounds.Width, Bounds.Height, memdc, 0, 0, SRCCOPY);
+				// The DIB holds premultiplied text: it is blended over what is already drawn, with
+				// the colour's alpha (which crText drops) as the constant alpha.
+				Bitmap32.AlphaBlend(hdc, Bounds.Left, Bounds.Top, Bounds.Width, Bounds.Height, memdc, 0, 0, Bounds.Width, Bounds.Height, new Bitmap32.BLENDFUNCTION(AC_SRC_OVER, 0, TextColor.A, AC_SRC_ALPHA));
 				CloseThemeData(theme);
 				Bitmap32.SelectObject(memdc, oldFont);
 				Bitmap32.DeleteObject(font);
