@@ -14,8 +14,6 @@ namespace Jalmetro.Common.Helpers
 		const int DTT_TEXTCOLOR = 1;
 		const int DTT_COMPOSITED = 0x2000;
 		const int DTT_GLOWSIZE = 0x800;
-		const byte AC_SRC_OVER = 0;
-		const byte AC_SRC_ALPHA = 1;
 
 		[StructLayout(LayoutKind.Sequential)]
 		struct RECT
@@ -76,7 +74,7 @@ namespace Jalmetro.Common.Helpers
 					DrawThemeTextEx(theme, memdc, 0, 0, Text, -1, (int)Flags, ref area, ref options);
 				// The DIB holds premultiplied text: it is blended over what is already drawn, with
 				// the colour's alpha (which crText drops) as the constant alpha.
-				Bitmap32.AlphaBlend(hdc, Bounds.Left, Bounds.Top, Bounds.Width, Bounds.Height, memdc, 0, 0, Bounds.Width, Bounds.Height, new Bitmap32.BLENDFUNCTION(AC_SRC_OVER, 0, TextColor.A, AC_SRC_ALPHA));
+				Bitmap32.AlphaBlend(hdc, Bounds.Left, Bounds.Top, Bounds.Width, Bounds.Height, memdc, 0, 0, Bounds.Width, Bounds.Height, new Bitmap32.BLENDFUNCTION(Bitmap32.AC_SRC_OVER, 0, TextColor.A, Bitmap32.AC_SRC_ALPHA));
 				CloseThemeData(theme);
 				Bitmap32.SelectObject(memdc, oldFont);
 				Bitmap32.DeleteObject(font);

@@ -15,8 +15,8 @@ namespace Jalmetro.Common.RenderPanels
 		/// Blend constants for AlphaBlend. Source-over is the only operation. AC_SRC_ALPHA tells it
 		/// to use each source pixel's own alpha, which it expects to be premultiplied.
 		/// </summary>
-		const int AC_SRC_OVER = 0;
-		const int AC_SRC_ALPHA = 1;
+		internal const int AC_SRC_OVER = 0;
+		internal const int AC_SRC_ALPHA = 1;
 
 		#region PInvokes
 		////http://www.pinvoke.net/default.aspx/gdi32.GradientFill

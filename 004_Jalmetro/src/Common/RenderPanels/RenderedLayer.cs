@@ -17,8 +17,6 @@ namespace Jalmetro.Common.RenderPanels
 	{
 		const int WS_EX_LAYERED = 0x80000;
 		const int ULW_ALPHA = 2;
-		const byte AC_SRC_OVER = 0;
-		const byte AC_SRC_ALPHA = 1;
 		/// <summary>
 		/// A fade takes FadeFrames steps of FadeInterval ms and slides the window FadeSlide pixels.
 		/// </summary>
@@ -192,7 +190,7 @@ namespace Jalmetro.Common.RenderPanels
 			POINT dst = new POINT() { X = Left, Y = Top };
 			POINT src = new POINT();
 			SIZE size = new SIZE() { cx = Width, cy = Height };
-			Bitmap32.BLENDFUNCTION blend = new Bitmap32.BLENDFUNCTION(AC_SRC_OVER, 0, (byte)Math.Round(_OpacityReal * 255), AC_SRC_ALPHA);
+			Bitmap32.BLENDFUNCTION blend = new Bitmap32.BLENDFUNCTION(Bitmap32.AC_SRC_OVER, 0, (byte)Math.Round(_OpacityReal * 255), Bitmap32.AC_SRC_ALPHA);
 			IntPtr screen = Bitmap32.GetDC(IntPtr.Zero);
 			if (NewBitmap && _LayerBitmap != null)
 			{
