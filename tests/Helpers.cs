@@ -88,14 +88,22 @@ namespace Tests
 			Assert.True(Ui.Pump(() => DockRunning));
 		}
 
-		public static void StopDock()
+		/// <summary>
+		/// Ends every process of that name and waits until each is gone.
+		/// </summary>
+		static void EndAll(string name)
 		{
-			foreach (Process p in Process.GetProcessesByName("dockstandin"))
+			foreach (Process p in Process.GetProcessesByName(name))
 				using (p)
 				{
 					p.Kill();
 					p.WaitForExit();
 				}
+		}
+
+		public static void StopDock()
+		{
+			EndAll("dockstandin");
 			Assert.True(Ui.Pump(() => !DockRunning));
 		}
 
@@ -110,12 +118,7 @@ namespace Tests
 		/// </summary>
 		public static List<Process> StartClocks(params string[] titles)
 		{
-			foreach (Process p in Process.GetProcessesByName("xclock"))
-				using (p)
-				{
-					p.Kill();
-					p.WaitForExit();
-				}
+			EndAll("xclock");
 			List<Process> clocks = new List<Process>();
 			for (int i = 0; i < titles.Length; i++)
 			{
@@ -132,12 +135,7 @@ namespace Tests
 		/// </summary>
 		public static Process Cover(Rectangle area)
 		{
-			foreach (Process p in Process.GetProcessesByName("xlogo"))
-				using (p)
-				{
-					p.Kill();
-					p.WaitForExit();
-				}
+			EndAll("xlogo");
 			Process cover = Process.Start("xlogo", "-bg black -fg black -title cover -geometry " + area.Width + "x" + area.Height + "+" + area.X + "+" + area.Y);
 			Assert.True(Ui.Pump(() => FindWindow(null, "cover") != IntPtr.Zero));
 			return cover;
