@@ -18,11 +18,14 @@ if [ -z "${DISPLAY:-}" ]; then
 	fi
 fi
 dotnet build ObjectDock.slnx
+# The tests start their own dock stand-in (and wait until no other's window is left): the one
+# the last run left running, its id in /tmp/dockstandin.pid, ends first.
+PID=$(cat /tmp/dockstandin.pid 2>/dev/null || true)
+if [ "$(cat /proc/$PID/comm 2>/dev/null)" = dockstandin ]; then
+	kill "$PID"
+fi
 dotnet test ObjectDock.slnx --no-build
-# The tests start their own dock stand-in; it is replaced by one printing to /tmp/dockstandin.log,
-# left running for the start commands.
+# A dock stand-in printing to /tmp/dockstandin.log is left running for the start commands.
 if [ -x stubs/build/dockstandin ]; then
-	pkill -x dockstandin || true
-	while pgrep -x dockstandin >/dev/null; do sleep 0.1; done
-	(stubs/build/dockstandin stubs/dock/settings.txt >/tmp/dockstandin.log 2>&1 &)
+	(stubs/build/dockstandin stubs/dock/settings.txt >/tmp/dockstandin.log 2>&1 & echo $! >/tmp/dockstandin.pid)
 fi

@@ -70,7 +70,8 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Ends any dock stand-in and starts a fresh one with the sample settings.
+		/// Ends the dock stand-in it started before, then starts a fresh one with the sample
+		/// settings.
 		/// </summary>
 		public static void StartDock()
 		{
@@ -89,21 +90,20 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Ends every process of that name and waits until each is gone.
+		/// Ends a process that a helper started, if any and still running, and waits until it is gone.
 		/// </summary>
-		static void EndAll(string name)
+		static void End(Process p)
 		{
-			foreach (Process p in Process.GetProcessesByName(name))
-				using (p)
-				{
-					p.Kill();
-					p.WaitForExit();
-				}
+			if (p == null)
+				return;
+			if (!p.HasExited)
+				p.Kill();
+			p.WaitForExit();
 		}
 
 		public static void StopDock()
 		{
-			EndAll("dockstandin");
+			End(DockProcess);
 			Assert.True(Ui.Pump(() => !DockRunning));
 		}
 
@@ -113,13 +113,16 @@ namespace Tests
 				return DockLines.Exists(line => line.Contains(text));
 		}
 
+		static List<Process> Clocks = new List<Process>();
+
 		/// <summary>
-		/// Ends every xclock, then starts one window for each title and waits for them.
+		/// Ends the clocks its previous call started, then starts one window for each title and
+		/// waits for them.
 		/// </summary>
 		public static List<Process> StartClocks(params string[] titles)
 		{
-			EndAll("xclock");
-			List<Process> clocks = new List<Process>();
+			Clocks.ForEach(End);
+			List<Process> clocks = Clocks = new List<Process>();
 			for (int i = 0; i < titles.Length; i++)
 			{
 				clocks.Add(Process.Start("xclock", "-geometry 120x120+" + (40 + i * 150) + "+40 -title \"" + titles[i] + "\""));
@@ -129,14 +132,16 @@ namespace Tests
 			return clocks;
 		}
 
+		static Process CoverProcess;
+
 		/// <summary>
-		/// Ends any cover left by a failed test, then starts a black window titled "cover" over
-		/// the area and waits for it.
+		/// Ends the cover it started before (left by a failed test), then starts a black window
+		/// titled "cover" over the area and waits for it.
 		/// </summary>
 		public static Process Cover(Rectangle area)
 		{
-			EndAll("xlogo");
-			Process cover = Process.Start("xlogo", "-bg black -fg black -title cover -geometry " + area.Width + "x" + area.Height + "+" + area.X + "+" + area.Y);
+			End(CoverProcess);
+			Process cover = CoverProcess = Process.Start("xlogo", "-bg black -fg black -title cover -geometry " + area.Width + "x" + area.Height + "+" + area.X + "+" + area.Y);
 			Assert.True(Ui.Pump(() => FindWindow(null, "cover") != IntPtr.Zero));
 			return cover;
 		}

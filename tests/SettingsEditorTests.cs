@@ -12,11 +12,16 @@ namespace Tests
 	/// <summary>
 	/// The settings editor's classes against the dock stand-in and its sample settings.
 	/// </summary>
-	public class SettingsEditorTests
+	public class SettingsEditorTests : IDisposable
 	{
 		public SettingsEditorTests()
 		{
 			Desktop.StartDock();
+		}
+
+		public void Dispose()
+		{
+			Desktop.StopDock();
 		}
 
 		static T Field<T>(object owner, string name)

@@ -38,6 +38,7 @@ namespace Tests
 				open.Close();
 			Assert.True(Ui.Pump(() => !TrayManager.Active));
 			Server.Dispose();
+			Desktop.StopDock();
 			foreach (Process clock in Clocks)
 				if (!clock.HasExited)
 					clock.Kill();
