@@ -155,6 +155,10 @@ namespace Tests
 				Cursor.Position = new Point(Icon.X + 10, Icon.Y + 10);
 				Assert.True(Ui.Pump(() => Above(coverWindow, clock)));
 				Assert.False(tray.IsDisposed);
+				// Given another window of the same size, the tile shows that one's snapshot.
+				tile.SetWindow(coverWindow);
+				snapshot = (Bitmap)Field<DWMThumbnail>(tile, "Thumbnail").Image;
+				Assert.True(snapshot.GetPixel(snapshot.Width / 4, snapshot.Height / 4).GetBrightness() < 0.1f);
 			}
 			finally
 			{

@@ -117,15 +117,16 @@ namespace ObjectDockTray {
 								return;
 							}
 														
-							BoundsOfSource.X = rectWindow.Left;
-							BoundsOfSource.Width = rectWindow.Right - rectWindow.Left;
-							
-							BoundsOfSource.Y = rectWindow.Top;
-							BoundsOfSource.Height = rectWindow.Bottom - rectWindow.Top;
+							//-- follow along, on the UI thread that reads these bounds.
+							this.Invoke((MethodInvoker)(() => {
+								BoundsOfSource.X = rectWindow.Left;
+								BoundsOfSource.Width = rectWindow.Right - rectWindow.Left;
+								
+								BoundsOfSource.Y = rectWindow.Top;
+								BoundsOfSource.Height = rectWindow.Bottom - rectWindow.Top;
 
-
-							//-- follow along...
-							this.UpdateBoundsOfTray();
+								this.UpdateBoundsOfTray();
+							}));
 
 							//-- Make the individual icons move, using invoke so we can touch
 							//   the UI thread.

@@ -148,7 +148,7 @@ namespace ObjectDockTray
 				{
 					string DisplayString =
 						"ObjectDock's Settings Editor experienced an error, please try again.";
-					if (!((Exception)e.ExceptionObject).ToString().ToLower().Contains("AccessViolationException"))
+					if (!((Exception)e.ExceptionObject).ToString().ToLower().Contains("accessviolationexception"))
 						DisplayString += "\n\n" + ((Exception)e.ExceptionObject).ToString();
 				}
 			}
@@ -169,7 +169,7 @@ namespace ObjectDockTray
 				{
 					string DisplayString =
 						"ObjectDock's Settings Editor experienced an error, please try again.";
-					if (!e.Exception.ToString().ToLower().Contains("AccessViolationException"))
+					if (!e.Exception.ToString().ToLower().Contains("accessviolationexception"))
 						DisplayString += "\n\n" + e.Exception.ToString();
 				}
 			}

@@ -64,8 +64,8 @@ namespace ObjectDockTray
             ObjectDockExitedTimer.Start();
 
 
-            // Every 5 minutes, once a command has arrived and no tray is open, this relaunches the
-            // executable with "/delaystart" and closes the current process.
+            // Every 5 minutes, once a command has arrived, none has for 5 minutes and no tray is
+            // open, this relaunches the executable with "/delaystart" and closes the current process.
             var IdleExitTimer = new Timer();
             IdleExitTimer.Interval = 300000; // 5 minutes
             IdleExitTimer.Tick += (s, e) =>
@@ -77,6 +77,8 @@ namespace ObjectDockTray
 
                     // If the tray's opebn nothing to do
                     TimeSpan IdleFor = DateTime.Now - LastAction;
+                    if (IdleFor.TotalMilliseconds < IdleExitTimer.Interval)
+                        return;
                     // An open tray postpones the restart until a later tick.
                     if (TrayManager.Active)
                         return;

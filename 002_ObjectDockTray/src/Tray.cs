@@ -205,8 +205,8 @@ namespace ObjectDockTray
             if (WindowToFollow == IntPtr.Zero)
                 return;
 
-            // Polls the followed window every 10 ms. Moves are marshalled to the UI thread with
-            // Invoke, because the tick runs on another thread.
+            // Polls the followed window every 10 ms. New bounds and moves are marshalled to the UI
+            // thread with Invoke, because the tick runs on another thread.
             var FollowTimer = new ThreadBasedTimer();
             FollowTimer.Interval = 10;
             FollowTimer.Tick += (s, e) =>
@@ -225,14 +225,12 @@ namespace ObjectDockTray
                     if (NewBoundsOfSource == BoundsOfSource)
                         return;
 
-                    BoundsOfSource = NewBoundsOfSource;
-
                     // Invoke can throw if the form is disposed between the check and the call, so
                     // that case is swallowed.
                     try
                     {
                         if (!base.IsDisposed)
-                            Invoke(new MethodInvoker(() => { UpdateTrayPosition(); }));
+                            Invoke(new MethodInvoker(() => { BoundsOfSource = NewBoundsOfSource; UpdateTrayPosition(); }));
                     }
                     catch
                     {

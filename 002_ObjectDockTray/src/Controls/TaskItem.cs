@@ -187,6 +187,7 @@ namespace ObjectDockTray.Controls
             LastParent = ParentForm;
 
             hwndPeekNext = hwndPeekNow = IntPtr.Zero;
+            CurrentInAPeek = false;
             if (SwitchPeekDelay != null)
                 SwitchPeekDelay.Stop();
             DWMThumbnail.DwmpActivateLivePreview(IntPtr.Zero, ParentForm.Handle, false);

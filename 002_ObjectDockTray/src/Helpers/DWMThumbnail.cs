@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.CompilerServices;
@@ -83,6 +84,7 @@ namespace ObjectDockTray.Helpers
 
 		private bool thumbVisible;
 		private bool updatesHookedUp;
+		private readonly List<Control> hookedAncestors = new List<Control>();
 		public static IntPtr hwndLocalPeekParent = IntPtr.Zero;
 
 		#endregion
@@ -92,6 +94,24 @@ namespace ObjectDockTray.Helpers
 			Move += DWMThumbnail_SizeMove;
 			SizeChanged += DWMThumbnail_SizeMove;
 			VisibleChanged += DWMThumbnail_VisibleChanged;
+			ParentChanged += DWMThumbnail_ParentChanged;
+		}
+
+		/// <summary>
+		/// This control or one of its ancestors moved to another parent or to none: the ancestors
+		/// hooked up for updates are let go, and the next update hooks up the chain as it is now.
+		/// </summary>
+		private void DWMThumbnail_ParentChanged(object sender, EventArgs e)
+		{
+			foreach (Control ancestor in hookedAncestors)
+			{
+				ancestor.Move -= DWMThumbnail_SizeMove;
+				ancestor.SizeChanged -= DWMThumbnail_SizeMove;
+				ancestor.VisibleChanged -= DWMThumbnail_VisibleChanged;
+				ancestor.ParentChanged -= DWMThumbnail_ParentChanged;
+			}
+			hookedAncestors.Clear();
+			updatesHookedUp = false;
 		}
 
 		private void DWMThumbnail_VisibleChanged(object sender, EventArgs e)
@@ -152,14 +172,16 @@ namespace ObjectDockTray.Helpers
 			if (parent == null)
 				return;
 
-			if (hwnd == this.hwnd)
+			if (hwnd == this.hwnd && thumb != IntPtr.Zero)
 				return;
 
 			this.hwnd = hwnd;
 			// Any earlier registration is released before a new one replaces it, so only one
-			// thumbnail per control stays alive.
+			// thumbnail per control stays alive. The new one has no place yet, so the update below
+			// sends it one.
 			DWMAbstractionLayer.UnregisterThumbnail(thumb);
 			thumb = IntPtr.Zero;
+			thumbRect = Rectangle.Empty;
 			int err = DWMAbstractionLayer.RegisterThumbnail(parent.Handle, hwnd, out thumb);
 			if (DWMAbstractionLayer.DWMAvailable)
 			{
@@ -254,7 +276,7 @@ namespace ObjectDockTray.Helpers
 				return;
 
 			// Hooked up once, on the first real update, so moving, resizing or hiding any ancestor
-			// also moves the thumbnail.
+			// also moves the thumbnail, until the chain changes.
 			if (!updatesHookedUp)
 			{
 				updatesHookedUp = true;
@@ -265,6 +287,8 @@ namespace ObjectDockTray.Helpers
 					searchParent.Move += DWMThumbnail_SizeMove;
 					searchParent.SizeChanged += DWMThumbnail_SizeMove;
 					searchParent.VisibleChanged += DWMThumbnail_VisibleChanged;
+					searchParent.ParentChanged += DWMThumbnail_ParentChanged;
+					hookedAncestors.Add(searchParent);
 				}
 			}
 

@@ -593,7 +593,7 @@ namespace Solnetro
 			var ForeThread = GetWindowThreadProcessId(GetForegroundWindow(), 0);
 			var AppThread = GetWindowThreadProcessId(hwnd, 0);
 
-			if(IsIconic(hwnd))
+			if(IsIconic(hwnd) && bAllowRestore)
 				SendMessage(hwnd, WM_SYSCOMMAND, SC_RESTORE, 0);
 
 			// Attaching the foreground thread's input to the target's lets the foreground change

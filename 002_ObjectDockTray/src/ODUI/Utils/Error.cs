@@ -187,11 +187,11 @@ namespace ODUI.Utils
 				if (ex != null)
 				{
 					log.AppendLine("Stack Trace:");
-					log.AppendLine(ex.StackTrace.Replace("\r\n", "\n").Replace("\n", "\r\n"));
+					log.AppendLine((ex.StackTrace ?? "").Replace("\r\n", "\n").Replace("\n", "\r\n"));
 					if (ex.InnerException != null)
 					{
 						log.AppendLine("Stack Trace (inner):");
-						log.AppendLine(ex.InnerException.StackTrace.Replace("\r\n", "\n").Replace("\n", "\r\n"));
+						log.AppendLine((ex.InnerException.StackTrace ?? "").Replace("\r\n", "\n").Replace("\n", "\r\n"));
 					}
 				}
 
