@@ -39,6 +39,16 @@ namespace Tests
 				Assert.DoesNotContain("Later", SkinFactory.AllNames);
 				SkinFactory.ReloadSkin();
 				Assert.Contains("Later", SkinFactory.AllNames);
+
+				// A missing folder: after its message box, the fallbacks.
+				Skinning.SkinFolder = Path.Combine(skins.Folder, "missing");
+				SkinFactory.ReloadSkin();
+				Timer answer = new Timer() { Interval = 100 };
+				answer.Tick += delegate { foreach (Form box in Application.OpenForms) if (box.Modal) { box.Close(); break; } };
+				answer.Start();
+				Assert.Equal(new[] { "(Empty)" }, SkinFactory.AllNames.ToArray());
+				answer.Stop();
+				Assert.Equal(new Size(0, 0), SkinFactory.GetSkin("Button").Primary.Size);
 			}
 		}
 
@@ -112,6 +122,7 @@ namespace Tests
 			using (Form form = new Form() { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100) })
 			{
 				skins.Add("Btn.png", Color.Red);
+				skins.Add("Btn_m.png", Color.Green);
 				Probe probe = new Probe() { Skin = "Btn", Size = new Size(50, 30) };
 				form.Controls.Add(probe);
 				form.Show();
@@ -139,6 +150,13 @@ namespace Tests
 				probe.Enabled = false;
 				Assert.Equal(SkinStyle.StateID.DefaultDisabled, probe.CurrentState);
 				Assert.Equal(9, changes);
+
+				// Fading: the mouseover image fades out to nothing as the fades end at once.
+				probe.Enabled = true;
+				probe.FadeBetweenStates = true;
+				probe.MoveOver();
+				probe.LeaveOver();
+				probe.ForceEndFade();
 			}
 		}
 
@@ -291,13 +309,14 @@ namespace Tests
 		[Fact]
 		public void ResetAlphaChannelMakesEveryPixelOpaque()
 		{
-			// Only a top-down DIB has the positive stride that ResetAlphaChannel works on.
-			using (Bitmap32 b = new Bitmap32(3, -2))
-			{
-				b.ResetAlphaChannel();
-				for (int i = 0; i < 6; i++)
-					Assert.Equal(255, Marshal.ReadByte(b.Bits, i * 4 + 3));
-			}
+			// Top-down and bottom-up (negative stride) DIBs alike.
+			foreach (int height in new[] { -2, 2 })
+				using (Bitmap32 b = new Bitmap32(3, height))
+				{
+					b.ResetAlphaChannel();
+					for (int i = 0; i < 6; i++)
+						Assert.Equal(255, Marshal.ReadByte(b.Bits, i * 4 + 3));
+				}
 		}
 	}
 
@@ -381,6 +400,27 @@ namespace Tests
 			Assert.Equal(100, Utils.SnapValue(95, 100, 5));
 			Assert.Equal(94, Utils.SnapValue(94, 100, 5));
 			Assert.Equal(106, Utils.SnapValue(106, 100, 5));
+		}
+
+		public class Part
+		{
+			public int Size { get; set; }
+			public string Name { get; set; }
+			public int[] Values { get; set; }
+			public Part Inner { get; set; }
+		}
+
+		[Fact]
+		public void CopyClassPublicPropertiesCopiesValuesAndInnerObjects()
+		{
+			Part from = new Part() { Size = 48, Name = "Dock", Values = new[] { 1, 2 }, Inner = new Part() { Size = 7 } };
+			Part to = new Part();
+			Utils.PropertyHelper.CopyClassPublicProperties(from, to);
+			Assert.Equal(48, to.Size);
+			Assert.Equal("Dock", to.Name);
+			Assert.Equal(new[] { 1, 2 }, to.Values);
+			Assert.NotSame(from.Inner, to.Inner);
+			Assert.Equal(7, to.Inner.Size);
 		}
 	}
 }

@@ -79,12 +79,12 @@ namespace Jalmetro.Common.Helpers
                             if (FromProp.CanRead && FromProp.CanWrite && ToProp.CanRead && ToProp.CanWrite)
                             {
                                 object FromValue = FromProp.GetValue(From, null);
-                                object ToValue = null;
-                                if (FromValue != null)
+                                object ToValue = FromValue;
+                                // Values, and objects with no parameterless constructor (such as
+                                // strings and arrays), are set as they are; other objects are
+                                // copied into a new instance.
+                                if (FromValue != null && !FromProp.PropertyType.IsValueType && FromProp.PropertyType.GetConstructor(Type.EmptyTypes) != null)
                                 {
-                                    // CreateInstance throws for types that have no parameterless
-                                    // constructor, such as string. That exception is not caught
-                                    // here.
                                     ToValue = Activator.CreateInstance(FromProp.PropertyType);
                                     CopyClassPublicProperties(FromValue, ToValue);
                                 }
@@ -92,7 +92,7 @@ namespace Jalmetro.Common.Helpers
                                 // be set is silently left unchanged.
                                 try
                                 {
-                                    ToProp.SetValue(ToValue, FromValue, null);
+                                    ToProp.SetValue(To, ToValue, null);
                                 }
                                 catch { }
                             }

@@ -312,13 +312,16 @@ namespace Jalmetro.Common.RenderPanels
 
 			var bitmapData = Image.LockBits(new Rectangle(0, 0, Image.Width, Image.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 			if (bitmapData.Scan0 == IntPtr.Zero) { Image.UnlockBits(bitmapData); return Image; }
-			if (bitmapData.Stride != 4 * bitmapData.Width) { Image.UnlockBits(bitmapData); return Image; } //not 32-bit
+			if (System.Math.Abs(bitmapData.Stride) != 4 * bitmapData.Width) { Image.UnlockBits(bitmapData); return Image; } //not 32-bit
 
 			var numPixels = bitmapData.Height * bitmapData.Width;
 			unsafe
 			{
 				const int offset = 4;
 				byte* p = (byte*)bitmapData.Scan0.ToPointer();
+				// A bottom-up bitmap's rows run back from Scan0, so the walk starts at its lowest row.
+				if (bitmapData.Stride < 0)
+					p += (bitmapData.Height - 1) * bitmapData.Stride;
 
 				for (var i = 0; i < numPixels; ++i)
 				{

@@ -491,6 +491,8 @@ namespace Jalmetro.Common.RenderPanels
 				if (_FadeControl == value)
 					return;
 				_FadeControl = value;
+				// Cleared so UpdateState sees a change and sets the current bitmap up for the new mode.
+				CurrentSkinBitmap = null;
 				UpdateState();
 			}
 		}
@@ -715,7 +717,8 @@ namespace Jalmetro.Common.RenderPanels
 		{
 			lock (FadingBitmaps)
 			{
-				foreach (var key in FadingBitmaps)
+				// A copy is walked, since a fade that ends at 0 leaves the table in its tick.
+				foreach (var key in new List<KeyValuePair<SkinBitmap, AnimationElement>>(FadingBitmaps))
 				{
 					// Jumps each fade to its target value, then raises a tick so the redraw runs
 					// at once.
@@ -771,7 +774,8 @@ namespace Jalmetro.Common.RenderPanels
 			// so just take the backcolor of the control (same as applying a skin)
 			if (!this.TransparentBackground && this.Skin == "" && this.BackColor != Color.Transparent)
 			{
-				g.FillRectangle(new SolidBrush(this.BackColor), this.ClientRectangle);
+				using (SolidBrush brush = new SolidBrush(this.BackColor))
+					g.FillRectangle(brush, this.ClientRectangle);
 			}
 			if (_FadeControl)
 			{
@@ -812,10 +816,11 @@ namespace Jalmetro.Common.RenderPanels
 		}
 		internal static void DrawLabel(Graphics g, Label control)
 		{
-			// The OnPaint lookup happens once and is cached in a static field for all later calls.
+			// The OnPaint lookup happens once and is cached in a static field for all later calls;
+			// it is Label's, which calls a subclass's override, so it serves every label.
 			if (miOnPaintLabel == null)
 			{
-				var labelType = control.GetType();
+				var labelType = typeof(Label);
 				miOnPaintLabel = labelType.GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy,
 					null, new[] { typeof(PaintEventArgs) }, null);
 			}
@@ -839,7 +844,7 @@ namespace Jalmetro.Common.RenderPanels
 		{
 			if (miOnPaintPictureBox == null)
 			{
-				var pictureBoxType = control.GetType();
+				var pictureBoxType = typeof(PictureBox);
 				miOnPaintPictureBox = pictureBoxType.GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy,
 					null, new[] { typeof(PaintEventArgs) }, null);
 			}
@@ -898,7 +903,8 @@ namespace Jalmetro.Common.RenderPanels
 			if (Text == "")
 				return default(Size);
 			System.Drawing.SizeF textSize = new System.Drawing.SizeF();
-			if (!UseCompatibleTextRendering)
+			// Measured the way DrawControlText draws: with GDI+ before Vista, else with GDI.
+			if (!Win32.IsVista())
 				textSize = g.MeasureString(Text, Font);
 			else
 				textSize = System.Windows.Forms.TextRenderer.MeasureText(g, Text, Font);
@@ -936,7 +942,8 @@ namespace Jalmetro.Common.RenderPanels
 					else if (TextAlign == ContentAlignment.BottomLeft || TextAlign == ContentAlignment.BottomCenter || TextAlign == ContentAlignment.BottomRight)
 						Format.LineAlignment = StringAlignment.Far;
 
-					g.DrawString(Text, Font, new SolidBrush(TextColor), Bounds, Format);
+					using (SolidBrush brush = new SolidBrush(TextColor))
+						g.DrawString(Text, Font, brush, Bounds, Format);
 					tbounds = g.MeasureString(Text, Font, Bounds.Size, Format);
 				}
 			}
@@ -1092,7 +1099,8 @@ namespace Jalmetro.Common.RenderPanels
 			if(this.SkinSet == null)
 				return;
 			SkinPadding NewPadding = new SkinPadding(SkinSet.Primary.Margin);
-			new SkinEditor(NewPadding).ShowDialog();
+			using (SkinEditor editor = new SkinEditor(NewPadding))
+				editor.ShowDialog();
 			// The margins are written to the skin's margin file, and the global counter is bumped
 			// so every control reloads the skin on its next SkinSet read.
 			ObjectSerializer.Serialize(NewPadding.ToPadding(), SkinSet.MarginXMLPath);
@@ -1105,7 +1113,8 @@ namespace Jalmetro.Common.RenderPanels
 			if (this.SkinSet == null)
 				return;
 			SkinPadding NewPadding = new SkinPadding(SkinSet.Primary.OutterMargin);
-			new SkinEditor(NewPadding).ShowDialog();
+			using (SkinEditor editor = new SkinEditor(NewPadding))
+				editor.ShowDialog();
 			// Same as the inner margins, but writes to the outer margin file.
 			ObjectSerializer.Serialize(NewPadding.ToPadding(), SkinSet.MarginOutterXMLPath);
 			NeedReloadReference_Global++;

@@ -24,10 +24,13 @@ namespace Jalmetro.Common.RenderPanels.Skinning {
                     MessageBox.Show("Skin loading failed: " + exc.Message);
 
             }
-            // Retries construction after a caught failure; if this throws again, the exception
-            // reaches the caller, and later calls return false without retrying.
+            // Retries construction once after a caught failure; if that fails too, this returns
+            // false, and later calls return false without retrying.
             if (SkinLoaded == null)
-                SkinLoaded = new SkinIndex();
+                try {
+                    SkinLoaded = new SkinIndex();
+                } catch {
+                }
             return (SkinLoaded != null);
         }
 

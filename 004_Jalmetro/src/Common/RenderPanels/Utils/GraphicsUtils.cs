@@ -40,13 +40,13 @@ namespace Jalmetro.Common.RenderPanels.Utils
             int cyNewImage = (int)((double)Image.Height * Factor);
 
             Bitmap Dest = new Bitmap(cxNewImage, cyNewImage, PixelFormat.Format32bppArgb);
-            // The Graphics object is never disposed here, so its handle stays alive until
-            // finalization. Callers own the returned bitmap.
+            // Callers own the returned bitmap.
             Graphics g = Graphics.FromImage(Dest);
             g.InterpolationMode = InterpolationMode.High;
             // Setting the source rectangle to the full image in pixels maps the whole image onto
             // the whole destination, whatever the image's DPI.
             g.DrawImage(Image, new Rectangle(0, 0, cxNewImage, cyNewImage), new Rectangle(0, 0, Image.Width, Image.Height), GraphicsUnit.Pixel);
+            g.Dispose();
             return Dest;
         }
 
@@ -62,6 +62,7 @@ namespace Jalmetro.Common.RenderPanels.Utils
             Graphics g = Graphics.FromImage(Dest);
             g.InterpolationMode = InterpolationMode.High;
             g.DrawImage(Image, new Rectangle(0, 0, cxNew, cyNew), new Rectangle(0, 0, Image.Width, Image.Height), GraphicsUnit.Pixel);
+            g.Dispose();
             return Dest;
         }
 
