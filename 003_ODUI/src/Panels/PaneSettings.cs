@@ -460,7 +460,9 @@ namespace ODUI.Panels
             catch (Exception ex)
             {
                 string s = ex.Message;
+                MessageBox.Show(s, "ObjectDock", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
+            fd.Dispose();
         }
 
         private void AeroPeekEnabled_CheckedChanged(object sender, EventArgs e)
@@ -487,7 +489,7 @@ namespace ODUI.Panels
 
         /// <summary>
         /// Opens a font dialog seeded with the current label font; only an OK result saves the font
-        /// and refreshes the link text.
+        /// and refreshes the link text. A font the dialog rejects is shown to the user.
         /// </summary>
         private void LabelFontLink_Click(object sender, EventArgs e)
         {
@@ -509,7 +511,9 @@ namespace ODUI.Panels
             catch (Exception ex)
             {
                 string s = ex.Message;
+                MessageBox.Show(s, "ObjectDock", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
+            fd.Dispose();
         }
 
         /// <summary>
@@ -541,6 +545,8 @@ namespace ODUI.Panels
         private void AttnEffectLink_Click(object sender, EventArgs e)
         {
             ToolStripDropDownMenu menu = new ToolStripDropDownMenu();
+            // Released once closed, after the click that closed it has been handled.
+            menu.Closed += (a, b) => BeginInvoke(new MethodInvoker(menu.Dispose));
             foreach (KeyValuePair<int, string> item in AtttentionAnimations)
             {
                 // Each menu item's lambda captures these per-iteration locals, so it sets its own
