@@ -199,9 +199,10 @@ int main(int argc, char **argv)
 	}
 	XSetErrorHandler(ignore_error);
 	win = XCreateSimpleWindow(dpy, DefaultRootWindow(dpy), 0, 0, 1, 1, 0, 0, 0);
+	/* Marked for messages before its class makes it findable, so no request finds it unmarked. */
+	XChangeProperty(dpy, win, atom("_WIN32_MESSAGES"), XA_CARDINAL, 32, PropModeReplace, (unsigned char *)&one, 1);
 	XSetClassHint(dpy, win, &hint);
 	XStoreName(dpy, win, "ObjectDock");
-	XChangeProperty(dpy, win, atom("_WIN32_MESSAGES"), XA_CARDINAL, 32, PropModeReplace, (unsigned char *)&one, 1);
 	XFlush(dpy);
 	printf("dock stand-in: window 0x%lx\n", win);
 	for (;;) {
