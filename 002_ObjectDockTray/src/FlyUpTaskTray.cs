@@ -431,9 +431,9 @@ namespace ObjectDockTray {
 			//owner test
 			if (Win32.GetParent( hwnd) != IntPtr.Zero)	return false; // it has a owner , so it abelonges to the owner
 			
-			// GetWindow with command 4 returns the owner; owned windows are listed under their
+			// GetWindow with GW_OWNER returns the owner; owned windows are listed under their
 			// owner, not on their own.
-			if (Win32.GetWindow(hwnd,4) != IntPtr.Zero) return false; //see above owner
+			if (Win32.GetWindow(hwnd,Win32.GW_OWNER) != IntPtr.Zero) return false; //see above owner
 
 			// A window needs a caption or a system menu to count as a top-level task.
 			if (((Win32.GetWindowLong( hwnd, (uint)Win32.GetWindowLongIndex.GWL_STYLE) & (UInt32)Win32.Window_Styles.WS_CAPTION) == 0)  &&

@@ -102,7 +102,7 @@ namespace ObjectDockTray
 						{
 							if (Win32.GetProp(hwnd, "ODTrayServer") == IntPtr.Zero)
 								return true;
-							Win32.SendMessage(hwnd, 0x8C7 /*ODM_REQ_SHOWSETTINGS*/, (IntPtr) 1, (IntPtr) 1);
+							Win32.SendMessage(hwnd, Server.WM_SETDATA, (IntPtr) 1, (IntPtr) 1);
 							return false;
 						}, IntPtr.Zero);
 				MessageBox.Show("Already exists exiting");

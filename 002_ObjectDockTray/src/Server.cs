@@ -18,7 +18,7 @@ namespace ObjectDockTray
         /// Private message numbers. The dock posts these after it writes PassedParameters or
         /// PassedParametersFlat to the registry.
         /// </summary>
-        const int WM_SETDATA = 2247;
+        internal const int WM_SETDATA = 2247;
         const int WM_SETDATA2 = 2248;
 
         private System.ComponentModel.IContainer components = null;

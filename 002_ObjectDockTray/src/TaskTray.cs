@@ -214,15 +214,14 @@ namespace ObjectDockTray
             if (!Win32.IsWindowVisible(hwnd))
                 return false;
 
-            // The negative index is cast to uint to match the Win32 wrapper's signature.
-            uint WindowExStyle = Win32.GetWindowLong(hwnd, unchecked((uint)-20));//GWL_EXSTYLE
+            uint WindowExStyle = Win32.GetWindowLong(hwnd, (uint)Win32.GetWindowLongIndex.GWL_EXSTYLE);
 
-            if ((WindowExStyle & 0x00000080) != 0) //WS_EX_TOOLWINDOW
+            if ((WindowExStyle & (uint)Win32.Extended_Window_Styles.WS_EX_TOOLWINDOW) != 0)
                 return false;
 
             // An app window is accepted before the parent and owner checks, so an owned window
             // that forces itself onto the taskbar still shows.
-            if ((WindowExStyle & 0x00040000) != 0) //WS_EX_APPWINDOW
+            if ((WindowExStyle & (uint)Win32.Extended_Window_Styles.WS_EX_APPWINDOW) != 0)
             {
                 //this window is forced onto the taskbar, so take it
                 return true;
@@ -236,8 +235,8 @@ namespace ObjectDockTray
 
             // A window without either a caption or a system menu is treated as not being a normal
             // application window.
-            if ((Win32.GetWindowLong(hwnd, unchecked((uint)-16)) & 0x00C00000) == 0 && //GWL_STYLE, WS_CAPTION
-                (Win32.GetWindowLong(hwnd, unchecked((uint)-16)) & 0x00080000) == 0) //GWL_STYLE, WS_SYSMENU
+            if ((Win32.GetWindowLong(hwnd, (uint)Win32.GetWindowLongIndex.GWL_STYLE) & (uint)Win32.Window_Styles.WS_CAPTION) == 0 &&
+                (Win32.GetWindowLong(hwnd, (uint)Win32.GetWindowLongIndex.GWL_STYLE) & (uint)Win32.Window_Styles.WS_SYSMENU) == 0)
                 return false;
 
             return true;

@@ -77,9 +77,9 @@ namespace ObjectDockTray.Helpers
                 return;
 
             int val = 1;
-            // Attribute 3 is DWMWA_TRANSITIONS_FORCEDISABLED; setting it to 1 turns off DWM
-            // transition animations for the window.
-            DwmSetWindowAttribute(hwnd, 3, ref val, System.Runtime.InteropServices.Marshal.SizeOf(val));
+            // Setting DWMWA_TRANSITIONS_FORCEDISABLED to 1 turns off DWM transition animations for
+            // the window.
+            DwmSetWindowAttribute(hwnd, (int)DWMWINDOWATTRIBUTE.DWMWA_TRANSITIONS_FORCEDISABLED, ref val, System.Runtime.InteropServices.Marshal.SizeOf(val));
         }
 
         [System.Runtime.InteropServices.DllImport("dwmapi.dll")]

@@ -198,13 +198,13 @@ namespace ObjectDockTray.Helpers
 
 		protected override void WndProc(ref Message m)
 		{
-			// A repaint (0x85, 0x8) moves the thumbnail again; for 0x84 the control returns -1
-			// outside the designer so mouse input passes to the window beneath.
+			// A repaint (0x85, 0x8) moves the thumbnail again; for WM_NCHITTEST the control returns
+			// -1 outside the designer so mouse input passes to the window beneath.
 			if (m.Msg == 0x85)
 				UpdateThumbnail();
 			else if (m.Msg == 0x8)
 				UpdateThumbnail();
-			else if (m.Msg == 0x84)
+			else if (m.Msg == Jalmetro.Common.Helpers.Win32.Messages.WM_NCHITTEST)
 				if (!DesignerHelper.IsInDesigner)
 				{
 					m.Result = (IntPtr) (-1);
