@@ -107,16 +107,16 @@ namespace ObjectDockTray
 			if (Taskname.ToLower() == "iexplore.exe")
 			{
 				var tabbedwindows = new List<IntPtr>();
-				IntPtr pEx = IntPtr.Zero;
-				while ((pEx = Win32.FindWindowEx(hwnd, pEx, "Frame Tab", IntPtr.Zero)) != IntPtr.Zero)
+				IntPtr frameTab = IntPtr.Zero;
+				while ((frameTab = Win32.FindWindowEx(hwnd, frameTab, "Frame Tab", IntPtr.Zero)) != IntPtr.Zero)
 				{
-					var tably = Win32.FindWindowEx(pEx, IntPtr.Zero, "TabWindowClass", IntPtr.Zero);
-					if (tably != IntPtr.Zero)
+					var tabWindow = Win32.FindWindowEx(frameTab, IntPtr.Zero, "TabWindowClass", IntPtr.Zero);
+					if (tabWindow != IntPtr.Zero)
 					{
-						string tabbedrandomtitle = Win32.GetWindowText(tably);
-						if (tabbedrandomtitle != "")
+						string tabTitle = Win32.GetWindowText(tabWindow);
+						if (tabTitle != "")
 						{
-							IntPtr tabbedwindow = Win32.FindWindow("TabThumbnailWindow", tabbedrandomtitle);
+							IntPtr tabbedwindow = Win32.FindWindow("TabThumbnailWindow", tabTitle);
 							if (tabbedwindow != IntPtr.Zero)
 							{
 								tabbedwindows.Add(tabbedwindow);

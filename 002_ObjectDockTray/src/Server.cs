@@ -39,8 +39,8 @@ namespace ObjectDockTray
             ObjectDockExitedTimer.Interval = 2000; // Every 2 seconds
             ObjectDockExitedTimer.Tick += (s, e) =>
                 {
-                    IntPtr Handle = Win32.FindWindow_NoTitle("ObjectDockServer", IntPtr.Zero);
-                    if (Handle != IntPtr.Zero)
+                    IntPtr DockWindow = Win32.FindWindow_NoTitle("ObjectDockServer", IntPtr.Zero);
+                    if (DockWindow != IntPtr.Zero)
                     {
                         // Oh you exist, wonderful, everything is fine.
                         return;

@@ -66,7 +66,7 @@ namespace ObjectDockTray
             // Assumes every tray item is a TaskItem; AddWindow is the only place shown that adds
             // items, and it always adds a TaskItem.
             foreach (Control c in TrayItems)
-                height = Math.Max(height, ((ObjectDockTray.Controls.TaskItem)c).GetIdealSize().Height);
+                height = Math.Max(height, ((TaskItem)c).GetIdealSize().Height);
 
             // The panels are laid out again only when a height has actually changed, so a tray
             // that is already even is left alone.

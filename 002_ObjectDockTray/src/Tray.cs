@@ -76,10 +76,8 @@ namespace ObjectDockTray
 
             TrayContents.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             TrayContents.AutoSize = true;
-            // NewSize is computed but not used; only the repaint matters here.
             TrayContents.SizeChanged += (s, e) =>
                 {
-                    Size NewSize = new Size(TrayContents.Size.Width + Padding.Horizontal, TrayContents.Size.Height + Padding.Vertical);
                     Invalidate2();
                 };
 
@@ -213,7 +211,7 @@ namespace ObjectDockTray
                 {
                     Win32.RECT FollowWindowRect = new Win32.RECT();
 
-                    ObjectDockTray.Helpers.Win32.GetWindowRect(WindowToFollow, ref FollowWindowRect);
+                    Win32.GetWindowRect(WindowToFollow, ref FollowWindowRect);
                     
                     // A rect of zero width means the window is gone or GetWindowRect failed, so
                     // the last known bounds are kept.
@@ -250,35 +248,35 @@ namespace ObjectDockTray
         {
             Point SourceCenter = new Point((BoundsOfSource.Left + BoundsOfSource.Right) / 2, (BoundsOfSource.Top + BoundsOfSource.Bottom) / 2);
 
-            Point TrayNewCenter = new Point(SourceCenter.X - Width / 2, SourceCenter.Y - Height / 2);
+            Point TrayNewLocation = new Point(SourceCenter.X - Width / 2, SourceCenter.Y - Height / 2);
 
             if (Direction == FlyoutDirection.Up)
-                TrayNewCenter.Y = BoundsOfSource.Top - Height;
+                TrayNewLocation.Y = BoundsOfSource.Top - Height;
             else if (Direction == FlyoutDirection.Down)
-                TrayNewCenter.Y = BoundsOfSource.Bottom;
+                TrayNewLocation.Y = BoundsOfSource.Bottom;
             else if (Direction == FlyoutDirection.Left)
-                TrayNewCenter.X = BoundsOfSource.Left - Width;
+                TrayNewLocation.X = BoundsOfSource.Left - Width;
             else if (Direction == FlyoutDirection.Right)
-                TrayNewCenter.X = BoundsOfSource.Right;
+                TrayNewLocation.X = BoundsOfSource.Right;
 
             // FadeInAmount shifts the tray vertically during the fade animation, whatever the
             // direction.
-            TrayNewCenter.Y += FadeInAmount;
+            TrayNewLocation.Y += FadeInAmount;
 
             if (Direction == FlyoutDirection.Up)
-                TrayNewCenter.Y -= MarginFromSource;
+                TrayNewLocation.Y -= MarginFromSource;
             else if (Direction == FlyoutDirection.Down)
-                TrayNewCenter.Y += MarginFromSource;
+                TrayNewLocation.Y += MarginFromSource;
             else if (Direction == FlyoutDirection.Left)
-                TrayNewCenter.X -= MarginFromSource;
+                TrayNewLocation.X -= MarginFromSource;
             else if (Direction == FlyoutDirection.Right)
-                TrayNewCenter.X += MarginFromSource;
+                TrayNewLocation.X += MarginFromSource;
 
             // If we're not visible yet then make sure we move completely
             // or else our render will end up having a big blue block empty
             if (!Visible)
             {
-                Location = TrayNewCenter;
+                Location = TrayNewLocation;
             }
             else
             {
@@ -290,7 +288,7 @@ namespace ObjectDockTray
                 {
                     // Once visible, only X follows the source for Up and Down. Left and Right
                     // trays are not moved again here.
-                    Left = TrayNewCenter.X; // Don't adjust Top
+                    Left = TrayNewLocation.X; // Don't adjust Top
                     UpdatePositionOnly();
                 }
             }

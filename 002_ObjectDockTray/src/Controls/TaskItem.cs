@@ -32,16 +32,16 @@ namespace ObjectDockTray.Controls
             {
                 // This walks up to the top-level control. It returns null when that control is not
                 // a Tray, for example before the tile is added to one.
-                Control thamParent = this;
-                while (thamParent.Parent != null)
+                Control topParent = this;
+                while (topParent.Parent != null)
                 {
-                    thamParent = thamParent.Parent;
+                    topParent = topParent.Parent;
                 }
 
-                if (!(thamParent is Tray))
+                if (!(topParent is Tray))
                     return null;
 
-                return (Tray)thamParent;
+                return (Tray)topParent;
             }
         }
 
@@ -169,13 +169,7 @@ namespace ObjectDockTray.Controls
         void Thumbnail_ThumbnailBoundsChanged(object sender, EventArgs e)
         {
             ThumbnailButtonInnerBorder.Dock = DockStyle.None;
-            Rectangle rcOutter = Thumbnail.ThumbnailBounds;
-            rcOutter.Inflate(7, 7);
-            rcOutter.Width += 1;
-            rcOutter.Height += 1;
-
-            rcOutter = Thumbnail.ThumbnailBounds;
-            ThumbnailButtonInnerBorder.Bounds = rcOutter;
+            ThumbnailButtonInnerBorder.Bounds = Thumbnail.ThumbnailBounds;
 
             if (this.IdealSizeChanged != null)
                 IdealSizeChanged(this, new EventArgs());

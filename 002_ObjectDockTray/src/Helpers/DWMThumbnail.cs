@@ -234,7 +234,7 @@ namespace ObjectDockTray.Helpers
 			// The usable area is the control minus padding and one pixel of width, clamped to at
 			// least 1x1 so the aspect division never divides by zero.
 			int pictureWidth = Width - Padding.Horizontal - 1;
-			int pictureHeight = Height - Padding.Vertical - 0;
+			int pictureHeight = Height - Padding.Vertical;
 			if (pictureWidth < 1)
 				pictureWidth = 1;
 			if (pictureHeight < 1)
@@ -256,11 +256,9 @@ namespace ObjectDockTray.Helpers
 			sourceSize.X = sourceSize.X + Padding.Left;
 			sourceSize.Y = sourceSize.Y + Padding.Top;
 
-			Rectangle stripThumbRectInControl = sourceSize;
-
-			if (_thumbRectInControl != stripThumbRectInControl)
+			if (_thumbRectInControl != sourceSize)
 			{
-				_thumbRectInControl = stripThumbRectInControl;
+				_thumbRectInControl = sourceSize;
 
 				if (ThumbnailBoundsChanged != null)
 					ThumbnailBoundsChanged(this, new EventArgs());
@@ -303,13 +301,13 @@ namespace ObjectDockTray.Helpers
 				props.rcDestination.Right = thumbRect.Right;
 				props.rcDestination.Top = thumbRect.Top;
 				props.rcDestination.Bottom = thumbRect.Bottom;
-				int hr = DwmUpdateThumbnailProperties(thumb, ref props);
+				DwmUpdateThumbnailProperties(thumb, ref props);
 			}
 			else
 			{
 				// Without DWM the thumbnail is shown as a still image scaled by the PictureBox.
 				SizeMode = PictureBoxSizeMode.Zoom;
-				Image = (Image) DWMAbstractionLayer.QueryThumbnailImage(thumb);
+				Image = DWMAbstractionLayer.QueryThumbnailImage(thumb);
 			}
 			thumbVisible = Visible;
 		}

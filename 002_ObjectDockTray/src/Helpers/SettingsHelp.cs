@@ -91,20 +91,14 @@ namespace ObjectDockTray.Helpers
 
         public static void Save(string SubKey, string ValueName, object Value, RegistryKey BaseKey)
         {
-            try
+            // Missing keys are created, so a save never returns early because the path does not
+            // exist yet.
+            using (RegistryKey key = GetKey(BaseKey, SubKey, true, true))
             {
-                // Missing keys are created, so a save never returns early because the path does
-                // not exist yet.
-                using (RegistryKey key = GetKey(BaseKey, SubKey, true, true))
-                {
-                    if (key == null)
-                        return;
+                if (key == null)
+                    return;
 
-                    key.SetValue(ValueName, Value);
-                }
-            }
-            finally
-            {
+                key.SetValue(ValueName, Value);
             }
         }
 

@@ -193,7 +193,7 @@ namespace Solnetro
 			{
 				// Titles longer than the buffer come back truncated rather than failing.
 				StringBuilder title = new StringBuilder(5000);
-				GetWindowText(hwnd, title, (int)(5000-1));
+				GetWindowText(hwnd, title, 5000-1);
 				return title.ToString();
 			}
 			set
@@ -271,20 +271,12 @@ namespace Solnetro
 
 					SwitchToThisWindow(hwnd, true);
 
-					var exstyle = GetWindowLong(hwnd, GWL_EXSTYLE);
-					exstyle |= WS_EX_TOPMOST;
-		
 					// The switch back is skipped when no window held the foreground, which
 					// GetForegroundWindow reports as 0.
 					if (oldFoWindow != 0) { SwitchToThisWindow(oldFoWindow, true); }
 				}
 				else
 				{
-					var oldFoWindow = GetForegroundWindow();
-					var exstyle = GetWindowLong(hwnd, GWL_EXSTYLE);
-					exstyle |= WS_EX_TOPMOST;
-					exstyle ^= WS_EX_TOPMOST;
-
 					// Alternating not-topmost and bottom without activation pushes the window out
 					// of the topmost band and behind the others.
 					SetWindowPos(hwnd, WindowPlacement.HWD_NOTOPMOST, 0, 0, 0, 0,
@@ -317,7 +309,6 @@ namespace Solnetro
 			{
 				if (value == true)
 				{
-					var oldFoWindow = GetForegroundWindow();
 					SetWindowPos(hwnd, WindowPlacement.HWD_TOPMOST, 0, 0, 0, 0,
 							WindowPosition.SWP_NOSIZE | WindowPosition.SWP_NOMOVE | WindowPosition.SWP_NOSENDCHANGING);
 
@@ -329,17 +320,9 @@ namespace Solnetro
 
 					SetWindowPos(hwnd, WindowPlacement.HWD_TOP, 0, 0, 0, 0,
 							WindowPosition.SWP_NOSIZE | WindowPosition.SWP_NOMOVE | WindowPosition.SWP_NOSENDCHANGING);
-
-					var exstyle = GetWindowLong(hwnd, GWL_EXSTYLE);
-					exstyle |= WS_EX_TOPMOST;
 				}
 				else
 				{
-					var oldFoWindow = GetForegroundWindow();
-					var exstyle = GetWindowLong(hwnd, GWL_EXSTYLE);
-					exstyle |= WS_EX_TOPMOST;
-					exstyle ^= WS_EX_TOPMOST;
-
 					SetWindowPos(hwnd, WindowPlacement.HWD_NOTOPMOST, 0, 0, 0, 0,
 							WindowPosition.SWP_NOSIZE | WindowPosition.SWP_NOMOVE | WindowPosition.SWP_NOSENDCHANGING);
 
@@ -489,8 +472,7 @@ namespace Solnetro
 			GetWindowRect(hwnd,ref pos);
 			// RECT holds edges, while Rectangle holds a size: left 100 and right 400 give a width
 			// of 300.
-			Rectangle rect = new Rectangle(pos.left, pos.top, pos.right-pos.left, pos.bottom-pos.top);
-			return rect;
+			return new Rectangle(pos.left, pos.top, pos.right-pos.left, pos.bottom-pos.top);
 		}
 
 		public void SetRect(Rectangle newRect)

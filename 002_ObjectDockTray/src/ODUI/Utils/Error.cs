@@ -164,10 +164,9 @@ namespace ODUI.Utils
 					log.Append(Environment.NewLine);
 
 
-				string entryStart = "-- [" + DateTime.Now + "] ----------------------------------------------------";
-				// The dated header is replaced by a plain rule of dashes; the end tag below is
-				// padded to the same width.
-				entryStart = "------------------------------------------------------------------------------";
+				// Each entry starts with a plain rule of dashes; the end tag below is padded to the
+				// same width.
+				string entryStart = "------------------------------------------------------------------------------";
 				log.AppendLine(entryStart);
 				// This is the write time of the executable in UTC, which identifies the build, not
 				// the time of the error.
