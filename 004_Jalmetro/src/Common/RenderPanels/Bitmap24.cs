@@ -128,7 +128,6 @@ namespace Jalmetro.Common.RenderPanels
 			IntPtr HDC = GetWindowDC(IntPtr.Zero);
 
 			BITMAPINFO bi = new BITMAPINFO();
-			bi.biSize = (uint)System.Runtime.InteropServices.Marshal.SizeOf(bi);
 			// 40 is the bare header size; Marshal.SizeOf would also count the trailing colors
 			// field.
 			bi.biSize = 40;
@@ -144,7 +143,6 @@ namespace Jalmetro.Common.RenderPanels
 			bi.biClrImportant = 0;
 
 			IntPtr HBM = CreateDIBSection(HDC, bi, 0, out Bits, IntPtr.Zero, 0);
-			int LastError = System.Runtime.InteropServices.Marshal.GetLastWin32Error();
 
 			ReleaseDC(IntPtr.Zero, HDC);
 
@@ -162,7 +160,7 @@ namespace Jalmetro.Common.RenderPanels
 
 			//Negative height means a top-down DIB
 			int stride = ((Width * 24 + 31) & ~31) >> 3; // RAW image size +3 to make it divide to 4 (align to 4 bytes) (GDI requirement)
-			if (Height < 0) return new System.Drawing.Bitmap(Width, Math.Abs(Height), stride, System.Drawing.Imaging.PixelFormat.Format24bppRgb, (IntPtr)(Bits));
+			if (Height < 0) return new System.Drawing.Bitmap(Width, Math.Abs(Height), stride, System.Drawing.Imaging.PixelFormat.Format24bppRgb, Bits);
 			else return new System.Drawing.Bitmap(Width, Height, -stride, System.Drawing.Imaging.PixelFormat.Format24bppRgb, (IntPtr)((long)Bits + (Height - 1) * stride));
 		}
 

@@ -168,7 +168,6 @@ namespace Jalmetro.Common.RenderPanels
 			IntPtr HDC = GetWindowDC(IntPtr.Zero);
 
 			BITMAPINFO bi = new BITMAPINFO();
-			bi.biSize = (uint)System.Runtime.InteropServices.Marshal.SizeOf(bi);
 			// 40 is the size of the bare header; Marshal.SizeOf would also count the trailing
 			// colors field.
 			bi.biSize = 40;
@@ -184,7 +183,6 @@ namespace Jalmetro.Common.RenderPanels
 			bi.biClrImportant = 0;
 
 			IntPtr HBM = CreateDIBSection(HDC, bi, 0, out Bits, IntPtr.Zero, 0);
-			int LastError = System.Runtime.InteropServices.Marshal.GetLastWin32Error();
 
 			ReleaseDC(IntPtr.Zero, HDC);
 
@@ -201,7 +199,7 @@ namespace Jalmetro.Common.RenderPanels
 			////http://stackoverflow.com/questions/1414104/add-alpha-channel-to-existing-image-in-c-sharp
 
 			//Negative height means a top-down DIB
-			if (Height < 0) return new System.Drawing.Bitmap(Width, System.Math.Abs(Height), 4 * Width, System.Drawing.Imaging.PixelFormat.Format32bppArgb, (IntPtr)(Bits));
+			if (Height < 0) return new System.Drawing.Bitmap(Width, System.Math.Abs(Height), 4 * Width, System.Drawing.Imaging.PixelFormat.Format32bppArgb, Bits);
 			else return new System.Drawing.Bitmap(Width, Height, -4 * Width, System.Drawing.Imaging.PixelFormat.Format32bppArgb, (IntPtr)((long)Bits + (Width * Height * 4) - (Width * 4)));
 		}
 		public static System.Drawing.Bitmap CreateBitmapFromBits_Premultiplied(int Width, int Height, IntPtr Bits)
@@ -209,7 +207,7 @@ namespace Jalmetro.Common.RenderPanels
 			////http://stackoverflow.com/questions/1414104/add-alpha-channel-to-existing-image-in-c-sharp
 
 			//Negative height means a top-down DIB
-			if (Height < 0) return new System.Drawing.Bitmap(Width, System.Math.Abs(Height), 4 * Width, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, (IntPtr)(Bits));
+			if (Height < 0) return new System.Drawing.Bitmap(Width, System.Math.Abs(Height), 4 * Width, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, Bits);
 			else return new System.Drawing.Bitmap(Width, Height, -4 * Width, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, (IntPtr)((long)Bits + (Width * Height * 4) - (Width * 4)));
 		}
 

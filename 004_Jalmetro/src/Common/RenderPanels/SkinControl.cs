@@ -429,17 +429,17 @@ namespace Jalmetro.Common.RenderPanels
 		{
 			// Multiplies the plain Opacity of every SkinControl ancestor up the whole chain. For
 			// example, two ancestors at 0.5 each give 0.25. Controls of other types count as 1.
-			double temp = 1;
-			Control hold = this.Parent;
-			while (hold != null)
+			double opacity = 1;
+			Control ancestor = this.Parent;
+			while (ancestor != null)
 			{
-				if (hold is SkinControl)
-					temp *= ((SkinControl)hold).Opacity;
-				hold = hold.Parent;
+				if (ancestor is SkinControl)
+					opacity *= ((SkinControl)ancestor).Opacity;
+				ancestor = ancestor.Parent;
 			}
-			if (temp == this._RootOpacity)
+			if (opacity == this._RootOpacity)
 				return _RootOpacity;
-			this._RootOpacity = temp;
+			this._RootOpacity = opacity;
 			return _RootOpacity;
 		}
 		/// <summary>
@@ -811,8 +811,7 @@ namespace Jalmetro.Common.RenderPanels
 			xrect.Offset(this.Padding.Left, this.Padding.Top);
 			xrect.Width = xrect.Width - this.Padding.Horizontal;
 			xrect.Height = xrect.Height - this.Padding.Vertical;
-			var TextAlign = this.TextAlign;
-			DrawControlText(g, this.Text, xrect, this.Font, this.ForeColor, TextAlign, AutoEllipsis, UseCompatibleTextRendering);
+			DrawControlText(g, this.Text, xrect, this.Font, this.ForeColor, this.TextAlign, AutoEllipsis, UseCompatibleTextRendering);
 		}
 		internal static void DrawLabel(Graphics g, Label control)
 		{
@@ -920,7 +919,6 @@ namespace Jalmetro.Common.RenderPanels
 			// Always true, so on Vista and later the shadowed glass path is used and the TextColor
 			// argument does not affect the text.
 			var ShadowText = true;
-			SizeF tbounds = new SizeF(0,0);
 			if ((!UseCompatibleTextRendering && !ShadowText) || !Win32.IsVista())
 			{
 				using (StringFormat Format = new StringFormat())
@@ -944,7 +942,6 @@ namespace Jalmetro.Common.RenderPanels
 
 					using (SolidBrush brush = new SolidBrush(TextColor))
 						g.DrawString(Text, Font, brush, Bounds, Format);
-					tbounds = g.MeasureString(Text, Font, Bounds.Size, Format);
 				}
 			}
 			else
@@ -954,14 +951,14 @@ namespace Jalmetro.Common.RenderPanels
 					flags |= TextFormatFlags.EndEllipsis;
 				// Left and top are the zero values of TextFormatFlags, so those cases add no flag.
 				if (TextAlign == ContentAlignment.TopLeft || TextAlign == ContentAlignment.MiddleLeft || TextAlign == ContentAlignment.BottomLeft)
-					flags = flags;
+					flags |= TextFormatFlags.Left;
 				else if (TextAlign == ContentAlignment.TopCenter || TextAlign == ContentAlignment.MiddleCenter || TextAlign == ContentAlignment.BottomCenter)
 					flags |= TextFormatFlags.HorizontalCenter;
 				else if (TextAlign == ContentAlignment.TopRight || TextAlign == ContentAlignment.MiddleRight || TextAlign == ContentAlignment.BottomRight)
 					flags |= TextFormatFlags.Right;
 
 				if (TextAlign == ContentAlignment.TopLeft || TextAlign == ContentAlignment.TopCenter || TextAlign == ContentAlignment.TopRight)
-					flags |= flags;
+					flags |= TextFormatFlags.Top;
 				else if (TextAlign == ContentAlignment.MiddleLeft || TextAlign == ContentAlignment.MiddleCenter || TextAlign == ContentAlignment.MiddleRight)
 					flags |= TextFormatFlags.VerticalCenter;
 				else if (TextAlign == ContentAlignment.BottomLeft || TextAlign == ContentAlignment.BottomCenter || TextAlign == ContentAlignment.BottomRight)
@@ -973,38 +970,15 @@ namespace Jalmetro.Common.RenderPanels
 					DWM.DrawTextOnGlass(g, Text, Font, Bounds, TextColor, 2, 1, flags);
 				else
 					TextRenderer.DrawText(g, Text, Font, Bounds, TextColor, flags);
-				tbounds = TextRenderer.MeasureText(g, Text, Font, Bounds.Size, flags);
 			}
 		}
 		static Rectangle OffsetRect(Rectangle rect, int x, int y)
 		{
-			Rectangle t = rect;
-			t.Offset(x, y);
-			return t;
+			rect.Offset(x, y);
+			return rect;
 		}
 		private static void DrawShadowText(Graphics g, string Text, Font Font, Rectangle Bounds, Color ColorText, Color ColorOutline, Color ColorShadow, TextFormatFlags Flags)
 		{
-			var TextSize = System.Windows.Forms.TextRenderer.MeasureText(g, Text, Font, new Size(Bounds.Size.Width + 10, Bounds.Size.Height), Flags);
-			TextSize.Height = (int)(TextSize.Height);
-			TextSize.Width = (int)(TextSize.Width);
-			var TextArea = Bounds;
-			if ((Flags & TextFormatFlags.HorizontalCenter) == TextFormatFlags.HorizontalCenter)
-				TextArea.X += (int)((TextArea.Width - TextSize.Width) / 2);
-			if ((Flags & TextFormatFlags.VerticalCenter) == TextFormatFlags.VerticalCenter)
-				TextArea.Y += (int)((TextArea.Height - TextSize.Height) / 2);
-			if ((Flags & TextFormatFlags.Right) == TextFormatFlags.Right)
-				TextArea.X += (int)((TextArea.Width - TextSize.Width));
-			if ((Flags & TextFormatFlags.Bottom) == TextFormatFlags.Bottom)
-				TextArea.Y += (int)((TextArea.Height - TextSize.Height));
-			TextArea.Size = TextSize;
-			TextArea.X -= 2;
-			TextArea.Y += 1;
-			TextArea.Inflate(2, 2);
-			//shadow
-			TextArea.Offset(-2, 0);
-			TextArea.Inflate(2, 0);
-			TextArea.Inflate(-2, 0);
-			TextArea.Offset(2, 0);
 			// The two shadow copies at offsets (2,2) and (1,1) use alpha 102, about 40 percent.
 			// They are drawn before the opaque text so the text stays on top.
 			DWM.DrawTextOnGlass(g, Text, Font, OffsetRect(Bounds, 2, 2), Color.FromArgb(102, ColorShadow), Flags);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System 
-.Text;
+using System.Text;
 using System.IO;
 
 namespace Jalmetro.Common.RenderPanels.Skinning

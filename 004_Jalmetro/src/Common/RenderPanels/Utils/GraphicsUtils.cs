@@ -36,8 +36,8 @@ namespace Jalmetro.Common.RenderPanels.Utils
             if (Image == null)
                 return null;
 
-            int cxNewImage = (int)((double)Image.Width * Factor);
-            int cyNewImage = (int)((double)Image.Height * Factor);
+            int cxNewImage = (int)(Image.Width * Factor);
+            int cyNewImage = (int)(Image.Height * Factor);
 
             Bitmap Dest = new Bitmap(cxNewImage, cyNewImage, PixelFormat.Format32bppArgb);
             // Callers own the returned bitmap.
@@ -76,12 +76,10 @@ namespace Jalmetro.Common.RenderPanels.Utils
             if (Image == null)
                 return null;
 
-            Bitmap Dest = Image;
             if( Image.Width > Image.Height)
-                Dest = GraphicsUtils.ResizeImage(Dest, ((double)LongestSide / (double)Image.Width));
+                return GraphicsUtils.ResizeImage(Image, (double)LongestSide / Image.Width);
             else
-                Dest = GraphicsUtils.ResizeImage(Dest, ((double)LongestSide / (double)Image.Height));
-            return Dest;
+                return GraphicsUtils.ResizeImage(Image, (double)LongestSide / Image.Height);
         }
 
         /// <summary>
@@ -93,9 +91,7 @@ namespace Jalmetro.Common.RenderPanels.Utils
             if (Image == null)
                 return null;
 
-            Bitmap Dest = Image;
-            Dest = GraphicsUtils.ResizeImage(Dest, ((double)HeightNew / (double)Image.Height));
-            return Dest;
+            return GraphicsUtils.ResizeImage(Image, (double)HeightNew / Image.Height);
         }
 
         public static void DrawRoundedRectangle(Graphics g, Rectangle Area, int CornerRadius, Pen Pen)
@@ -135,19 +131,17 @@ namespace Jalmetro.Common.RenderPanels.Utils
 
         /// <summary>
         /// RoundTop controls the two top corners and RoundBottom controls the two bottom corners.
-        /// Despite their names, LeftCornerRadius holds the top radius and RightCornerRadius holds
-        /// the bottom radius.
         /// </summary>
         public static GraphicsPath CreateRoundedRectanglePath(Rectangle rect, int cornerRadius, bool RoundTop, bool RoundBottom)
         {
-            int LeftCornerRadius = cornerRadius;
-            int RightCornerRadius = cornerRadius;
+            int TopCornerRadius = cornerRadius;
+            int BottomCornerRadius = cornerRadius;
 
             if (RoundTop == false)
-                LeftCornerRadius = 0;
+                TopCornerRadius = 0;
 
             if (RoundBottom == false)
-                RightCornerRadius = 0;
+                BottomCornerRadius = 0;
 
             // Shrinking by one pixel keeps the right and bottom edges of a drawn outline inside
             // Area, because pen strokes cover the pixel at X+Width.
@@ -156,26 +150,23 @@ namespace Jalmetro.Common.RenderPanels.Utils
             GraphicsPath roundedRect = new GraphicsPath();
             // With a radius of 0, the arcs are skipped and the connecting lines give square
             // corners.
-            if( LeftCornerRadius > 0 )
-                roundedRect.AddArc(rect.X, rect.Y, LeftCornerRadius * 2, LeftCornerRadius * 2, 180, 90);
+            if( TopCornerRadius > 0 )
+                roundedRect.AddArc(rect.X, rect.Y, TopCornerRadius * 2, TopCornerRadius * 2, 180, 90);
 
-            roundedRect.AddLine(rect.X + LeftCornerRadius, rect.Y, rect.X + rect.Width - LeftCornerRadius * 2, rect.Y);
-            if( LeftCornerRadius > 0 )
-                roundedRect.AddArc(rect.X + rect.Width - LeftCornerRadius * 2, rect.Y, LeftCornerRadius * 2, LeftCornerRadius * 2, 270, 90);
+            roundedRect.AddLine(rect.X + TopCornerRadius, rect.Y, rect.X + rect.Width - TopCornerRadius * 2, rect.Y);
+            if( TopCornerRadius > 0 )
+                roundedRect.AddArc(rect.X + rect.Width - TopCornerRadius * 2, rect.Y, TopCornerRadius * 2, TopCornerRadius * 2, 270, 90);
 
-            roundedRect.AddLine(rect.X + rect.Width, rect.Y + LeftCornerRadius * 2, rect.X + rect.Width, rect.Y + rect.Height - RightCornerRadius * 2);
-            if( RightCornerRadius > 0 )
-                roundedRect.AddArc(rect.X + rect.Width - RightCornerRadius * 2, rect.Y + rect.Height - RightCornerRadius * 2, RightCornerRadius * 2, RightCornerRadius * 2, 0, 90);
+            roundedRect.AddLine(rect.X + rect.Width, rect.Y + TopCornerRadius * 2, rect.X + rect.Width, rect.Y + rect.Height - BottomCornerRadius * 2);
+            if( BottomCornerRadius > 0 )
+                roundedRect.AddArc(rect.X + rect.Width - BottomCornerRadius * 2, rect.Y + rect.Height - BottomCornerRadius * 2, BottomCornerRadius * 2, BottomCornerRadius * 2, 0, 90);
 
-            roundedRect.AddLine(rect.X + rect.Width - RightCornerRadius * 2, rect.Y + rect.Height, rect.X + RightCornerRadius * 2, rect.Y + rect.Height);
-            if( RightCornerRadius > 0 )
-                roundedRect.AddArc(rect.X, rect.Y + rect.Height - RightCornerRadius * 2, RightCornerRadius * 2, RightCornerRadius * 2, 90, 90);
+            roundedRect.AddLine(rect.X + rect.Width - BottomCornerRadius * 2, rect.Y + rect.Height, rect.X + BottomCornerRadius * 2, rect.Y + rect.Height);
+            if( BottomCornerRadius > 0 )
+                roundedRect.AddArc(rect.X, rect.Y + rect.Height - BottomCornerRadius * 2, BottomCornerRadius * 2, BottomCornerRadius * 2, 90, 90);
 
-            roundedRect.AddLine(rect.X, rect.Y + rect.Height - RightCornerRadius * 2, rect.X, rect.Y + LeftCornerRadius * 2);
+            roundedRect.AddLine(rect.X, rect.Y + rect.Height - BottomCornerRadius * 2, rect.X, rect.Y + TopCornerRadius * 2);
             roundedRect.CloseFigure();
-            // rect is a struct passed by value, so restoring its size has no effect on the caller.
-            rect.Width += 1;
-            rect.Height += 1;
             return roundedRect;
         }
         /// <summary>
