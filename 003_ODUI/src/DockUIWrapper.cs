@@ -144,16 +144,16 @@ namespace ODUI
                 // Any code outside 1 to 5 shows "Unknown"; 5 is the combined on-top and autohide
                 // mode.
                 string Reply = "Unknown";
-                int NewValue = AccessMode;
-                if (NewValue == 1)
+                int Value = AccessMode;
+                if (Value == 1)
                     Reply = "Always on top";
-                else if (NewValue == 2)
+                else if (Value == 2)
                     Reply = "Autohide";
-                else if (NewValue == 3)
+                else if (Value == 3)
                     Reply = "Pinned to desktop";
-                else if (NewValue == 4)
+                else if (Value == 4)
                     Reply = "Regular";
-                else if (NewValue == 5)
+                else if (Value == 5)
                     Reply = "Always on top & autohide";
                 return Reply;
             }
@@ -244,16 +244,16 @@ namespace ODUI
                 // Effect codes not listed here, including any unrecognised value, are shown as "No
                 // Effect".
                 string Reply = "No Effect";
-                int NewValue = Effect;
-                if (NewValue == (int)EffectsUI.ShellZoom)
+                int Value = Effect;
+                if (Value == (int)EffectsUI.ShellZoom)
                     Reply = "Zoom Effect";
-                else if (NewValue == (int)EffectsUI.Rock)
+                else if (Value == (int)EffectsUI.Rock)
                     Reply = "Rock Effect";
-                else if (NewValue == (int)EffectsUI.Swing)
+                else if (Value == (int)EffectsUI.Swing)
                     Reply = "Swing Effect";
-                else if (NewValue == (int)EffectsUI.Glow)
+                else if (Value == (int)EffectsUI.Glow)
                     Reply = "Glow Effect";
-                else if (NewValue == (int)EffectsUI.Bubble)
+                else if (Value == (int)EffectsUI.Bubble)
                     Reply = "Bubble Effect";
                 return Reply;
             }
@@ -289,14 +289,14 @@ namespace ODUI
                 // not match the 0 to 3 scale, so callers should not assume the result is always in
                 // range.
                 int Return = (int)EdgesUI.Bottom;
-                int PvEdge = Edge;
-                if (PvEdge == (int)EdgesUI.Bottom)
+                int Value = Edge;
+                if (Value == (int)EdgesUI.Bottom)
                     Return = 3;
-                else if (PvEdge == (int)EdgesUI.Top)
+                else if (Value == (int)EdgesUI.Top)
                     Return = 1;
-                else if (PvEdge == (int)EdgesUI.Left)
+                else if (Value == (int)EdgesUI.Left)
                     Return = 0;
-                else if (PvEdge == (int)EdgesUI.Right)
+                else if (Value == (int)EdgesUI.Right)
                     Return = 2;
 
                 return Return;
@@ -320,14 +320,14 @@ namespace ODUI
             {
                 // An unrecognised edge yields an empty string rather than a label.
                 string Return = "";
-                int PvEdge = Edge;
-                if (PvEdge == (int)EdgesUI.Bottom)
+                int Value = Edge;
+                if (Value == (int)EdgesUI.Bottom)
                     Return = "Bottom";
-                else if (PvEdge == (int)EdgesUI.Top)
+                else if (Value == (int)EdgesUI.Top)
                     Return = "Top";
-                else if (PvEdge == (int)EdgesUI.Left)
+                else if (Value == (int)EdgesUI.Left)
                     Return = "Left";
-                else if (PvEdge == (int)EdgesUI.Right)
+                else if (Value == (int)EdgesUI.Right)
                     Return = "Right";
 
                 return Return;
@@ -659,18 +659,18 @@ namespace ODUI
             {
                 string Reply = "";
 
-                int NewValue = AccessMode;
+                int Value = AccessMode;
                 // The order of checks matters: on-top mode reads "Tabs always on top" when docked
                 // to an edge (Edge not -1), and only "Always on top" when floating.
-                if (NewValue == (int)CabAccessModesUI.Background)
+                if (Value == (int)CabAccessModesUI.Background)
                     Reply = "In the background";
-                else if (NewValue == (int)CabAccessModesUI.AlwaysOnTop && Edge != -1)
+                else if (Value == (int)CabAccessModesUI.AlwaysOnTop && Edge != -1)
                     Reply = "Tabs always on top";
-                else if (NewValue == (int)CabAccessModesUI.AlwaysOnTop)
+                else if (Value == (int)CabAccessModesUI.AlwaysOnTop)
                     Reply = "Always on top";
-                else if (NewValue == (int)CabAccessModesUI.Taskbar)
+                else if (Value == (int)CabAccessModesUI.Taskbar)
                     Reply = "Show in taskbar";
-                else if (NewValue == (int)CabAccessModesUI.Tray)
+                else if (Value == (int)CabAccessModesUI.Tray)
                     Reply = "Show in tray";
                 return Reply;
             }
@@ -704,9 +704,9 @@ namespace ODUI
             get
             {
                 string Reply = "No Effect";
-                int NewValue = Effect;
+                int Value = Effect;
                 // Only the grow effect has a name here; every other code reads "No Effect".
-                if (NewValue == (int)EffectsUI.GrowEffect)
+                if (Value == (int)EffectsUI.GrowEffect)
                     Reply = "Grow Effect";
                 return Reply;
             }
@@ -737,14 +737,14 @@ namespace ODUI
                 // Edge codes 0 to 3 are Left, Top, Right, Bottom; any other value, such as -1, is
                 // shown as floating.
                 string Reply = "Floating";
-                int NewValue = Edge;
-                if (NewValue == 0)
+                int Value = Edge;
+                if (Value == 0)
                     Reply = "Left";
-                else if (NewValue == 1)
+                else if (Value == 1)
                     Reply = "Top";
-                else if (NewValue == 2)
+                else if (Value == 2)
                     Reply = "Right";
-                else if (NewValue == 3)
+                else if (Value == 3)
                     Reply = "Bottom";
                 return Reply;
             }

@@ -459,8 +459,7 @@ namespace ODUI.Panels
             }
             catch (Exception ex)
             {
-                string s = ex.Message;
-                MessageBox.Show(s, "ObjectDock", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(ex.Message, "ObjectDock", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             fd.Dispose();
         }
@@ -510,8 +509,7 @@ namespace ODUI.Panels
             }
             catch (Exception ex)
             {
-                string s = ex.Message;
-                MessageBox.Show(s, "ObjectDock", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(ex.Message, "ObjectDock", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             fd.Dispose();
         }
