@@ -74,7 +74,7 @@ namespace ObjectDockTray
 			// when the user switches away.
 			if (m.Msg == WM_ACTIVATEAPP)
 			{
-				if (m.WParam == (IntPtr)0) //handle losing of focus
+				if (m.WParam == IntPtr.Zero) //handle losing of focus
 					this.Close();
 			}
 			base.WndProc(ref m);

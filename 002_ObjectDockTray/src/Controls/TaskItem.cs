@@ -274,7 +274,7 @@ namespace ObjectDockTray.Controls
             ChangeAeroPeekWindow_Cancel(this.ParentForm);
             // PostMessage returns without waiting, so the tile is removed whether or not the
             // window actually closes.
-            Win32.PostMessage(hwnd, Win32.WM_SYSCOMMAND, (IntPtr)Win32.SC_CLOSE, (IntPtr)0);
+            Win32.PostMessage(hwnd, Win32.WM_SYSCOMMAND, (IntPtr)Win32.SC_CLOSE, IntPtr.Zero);
 
             CloseThisWindow();
         }
